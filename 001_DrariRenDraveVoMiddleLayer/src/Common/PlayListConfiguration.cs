@@ -12,13 +12,20 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 	/// One scheduled playlist entry: a time window, when it was deployed, and the playlist name
 	/// taken from the node text.
 	/// </summary>
-	public class PlayListConfiguration
+	public class ScheduledPlayList
 	{
-		private PlayListConfiguration()
+		private ScheduledPlayList()
 		{
 		}
 		
-		public PlayListConfiguration(
+		public ScheduledPlayList(string playlistName, DateTime startTime, DateTime endTime)
+		{
+			this.m_PlayListName = playlistName;
+			this.m_StartTime = startTime;
+			this.m_EndTime = endTime;
+		}
+
+		public ScheduledPlayList(
 			int ID,
 			DateTime startTime,
 			DateTime endTime,
@@ -32,7 +39,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			this.m_DeploymentTime = deploymentTime;
 		}
 		
-		public PlayListConfiguration(
+		public ScheduledPlayList(
 			XmlNode playListConfigurationNode)
 		{
 			Configure(playListConfigurationNode);
@@ -231,7 +238,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 		
 		// Compare by StartTime and Duration
 		public static int CompareByStartDateAndDuration(
-			PlayListConfiguration x, PlayListConfiguration y
+			ScheduledPlayList x, ScheduledPlayList y
 			)
 		{
 			// Playlists on different dates are ordered by their start date.

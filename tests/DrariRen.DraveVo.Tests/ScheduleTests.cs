@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using DrariRen.DraveVo.MiddleLayer.Common;
+using Xunit;
+
+namespace DrariRen.DraveVo.Tests
+{
+    public class ScheduleTests
+    {
+        [Fact]
+        public void DefaultLayoutFillsTheGapsAroundScheduledLayouts()
+        {
+            DateTime today = DateTime.Today;
+            DateTime start = today.AddSeconds((int)(DateTime.Now - today).TotalSeconds);
+            ConfiguredLayout morning = new ConfiguredLayout(1, "Morning", start, start.AddMinutes(1), false, today);
+            ConfiguredLayout defaultLayout = new ConfiguredLayout(0, "Default", DateTime.MinValue, DateTime.MaxValue, true, today);
+
+            Schedule schedule = Schedule.Load(new List<ISchedulable> { morning }, defaultLayout);
+
+            Assert.Equal("Default", ((ConfiguredLayout)schedule.ScheduledItems[0]).Name);
+            Assert.Equal(today, schedule.ScheduledItems[0].StartTime);
+            Assert.Equal(start.AddMilliseconds(-1), schedule.ScheduledItems[0].EndTime);
+            Assert.Equal("Morning", ((ConfiguredLayout)schedule.ScheduledItems[1]).Name);
+        }
+    }
+}
