@@ -146,13 +146,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 Thread.Sleep(10000);
 
-                while (PlayerConfiguration.Instance.DefaultSource == ControllerInputSource.NoChange)
+                while (PlayerConfiguration.Instance.DefaultSource == Source.Unknown)
                 {
                     // wait a further 5 seconds
                     Thread.Sleep(5000);
                 }
 
-                if (PlayerConfiguration.Instance.DefaultSource != ControllerInputSource.NoChange)
+                if (PlayerConfiguration.Instance.DefaultSource != Source.Unknown)
                 {
                     HardwareController.SwitchInput(PlayerConfiguration.Instance.DefaultSource);
                 }
@@ -929,7 +929,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                         if (theWindow.DefaultMediaAsset != null && theWindow.DefaultMediaAsset.IsPhysicalFile)
                         {
-                            if (theWindow.DefaultMediaAsset.Type == MediaType.RSS)
+                            if (theWindow.DefaultMediaAsset.Type == MediaType.RssFeed)
                             {
                                 bool feedDownloaded = true;
 
@@ -1889,7 +1889,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 // if the file is not on the cms ignore it
                 if (playlistMediaAsset.IsPhysicalFile)
                 {
-                    if (playlistMediaAsset.Type == MediaType.RSS)
+                    if (playlistMediaAsset.Type == MediaType.RssFeed)
                     {
                         if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
                         {
