@@ -11,7 +11,7 @@ namespace DrariRen.DraveVo.Tests
         public void DefaultLayoutFillsTheGapsAroundScheduledLayouts()
         {
             DateTime today = DateTime.Today;
-            DateTime start = today.AddSeconds((int)(DateTime.Now - today).TotalSeconds);
+            DateTime start = today.AddSeconds(Math.Max(1, (int)(DateTime.Now - today).TotalSeconds));
             ConfiguredLayout morning = new ConfiguredLayout(1, "Morning", start, start.AddMinutes(1), false, today);
             ConfiguredLayout defaultLayout = new ConfiguredLayout(0, "Default", DateTime.MinValue, DateTime.MaxValue, true, today);
 

@@ -38,6 +38,11 @@ namespace DrariRen.DraveVo.Tests
             }
         }
 
+        public void Add(StaticState other)
+        {
+            m_Saved.AddRange(other.m_Saved);
+        }
+
         public static void Set(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
