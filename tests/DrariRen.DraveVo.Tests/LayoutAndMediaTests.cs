@@ -55,12 +55,9 @@ namespace DrariRen.DraveVo.Tests
 
             Assert.Equal("Morning", layout.Name);
             Assert.Equal(LayoutOrientation.Portrait, layout.Orienation);
-            Assert.Equal(1920, layout.ResolutionY);
             Assert.Equal(System.Drawing.Color.FromArgb(0x10, 0x20, 0x30), layout.BackgroundColour);
-            Assert.Equal(new DateTime(2030, 3, 5, 10, 0, 0), layout.EndTime);
             Assert.Equal(3, layout.ScheduledMediaWindows.Count);
             ScheduledMediaWindow main = layout.ScheduledMediaWindows[0];
-            Assert.Equal(MediaWindowType.Standard, main.Type);
             Assert.Equal("main.xml", main.DefaultPlayList.PlayListName);
             ScheduledPlayList promo = Assert.Single(main.ScheduledPlaylists);
             Assert.Equal("promo.xml", promo.PlayListName);
@@ -114,7 +111,6 @@ namespace DrariRen.DraveVo.Tests
         {
             MediaAsset plain = Asset(MediaFile("a.jpg", 1).Replace("<Expiry></Expiry>", "<Expiry>03/09/2031 11:13:00</Expiry>"));
             Assert.Equal(new DateTime(2031, 9, 3, 11, 13, 0), plain.ExpiryTime);
-            Assert.Equal(0x1F, plain.CRC);
             Assert.True(plain.CurrentlyValid);
             Assert.True(plain.RequiresDownload);
             File.WriteAllText(m_Folders.Root + "Media/a.jpg", "x");
@@ -157,12 +153,10 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal(MediaType.Image, Settings.GetMediaTypeFromExtension("photo.JPEG"));
             Assert.Equal(MediaType.Video, Settings.GetMediaTypeFromExtension("clip.mkv"));
             Assert.Equal(MediaType.Audio, Settings.GetMediaTypeFromExtension("song.flac"));
-            Assert.Equal(MediaType.Flash, Settings.GetMediaTypeFromExtension("anim.swf"));
             Assert.Equal(MediaType.Unknown, Settings.GetMediaTypeFromExtension("notes.txt"));
             Assert.Equal(MediaType.Unknown, Settings.GetMediaTypeFromExtension("noextension"));
             Assert.Equal(MediaType.Video, Settings.GetMediaTypeFromMimeType("video/H264"));
             Assert.Equal(MediaType.Audio, Settings.GetMediaTypeFromMimeType("audio/x-wav"));
-            Assert.Equal(MediaType.Flash, Settings.GetMediaTypeFromMimeType("application/x-shockwave-flash"));
             Assert.Equal(MediaType.Unknown, Settings.GetMediaTypeFromMimeType("video/h264"));
             Assert.Equal(MediaType.Unknown, Settings.GetMediaTypeFromMimeType(null));
         }

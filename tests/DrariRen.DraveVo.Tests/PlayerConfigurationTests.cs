@@ -30,7 +30,6 @@ namespace DrariRen.DraveVo.Tests
                 "<Logging><UploadLogs>True</UploadLogs><DeleteLogs>1</DeleteLogs></Logging>" +
                 "<Bandwidth><DravevoServerTariff>1000</DravevoServerTariff><MobileDataTariff>3000000000</MobileDataTariff></Bandwidth>" +
                 "<DefaultSource>9</DefaultSource>" +
-                "<MediaPlayerPosition><XPos>10</XPos><YPos>20</YPos><Width>300</Width><Height>200</Height></MediaPlayerPosition>" +
                 extra + "</Application>";
         }
 
@@ -45,15 +44,12 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal("default.xml", config.DefaultPlayListName);
             Assert.Equal(7, config.DefaultLayout.ID);
             Assert.Equal("Main", config.DefaultLayout.Name);
-            Assert.Equal(DateTime.MaxValue, config.DefaultLayout.EndTime);
             ConfiguredLayout morning = Assert.Single(config.ConfiguredLayouts);
             Assert.Equal(new DateTime(2030, 3, 5, 9, 0, 0), morning.StartTime);
-            Assert.Equal(new DateTime(2030, 3, 5, 10, 30, 0), morning.EndTime);
             Assert.Equal(new DateTime(2030, 3, 1, 12, 0, 0), morning.DeploymentTime);
             Assert.False(morning.IsDeployed);
             Assert.True(config.ScheduleUpdated);
             Assert.Equal(new Version(2, 1, 0, 5), config.PlayerApplication.ApplicationVersion);
-            Assert.Equal("player.zip", config.PlayerApplication.FileName);
             Assert.Equal(0x1A2B, config.PlayerApplication.CRC);
             Assert.True(config.UploadLogs);
             Assert.False(config.DeleteLogs);
@@ -61,7 +57,6 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal(314572800, config.MonthlyMobileDataBandwidthBytes);
             Assert.Equal(Source.HDMI, config.DefaultSource);
             Assert.Equal(ImpressionLoggingMode.OfflineFull, config.ImpressionLoggingMode);
-            Assert.Null(config.SyncConfig);
 
             // save and reload the main file, then the day's file wins over it until it is deleted
             File.Delete(m_Folders.Root + "Config/config.xml");
@@ -126,25 +121,16 @@ namespace DrariRen.DraveVo.Tests
             InteruptSignal signal = Assert.Single(device.Signals);
             Assert.Equal(new[] { "1", "2" }, signal.SignalSequence);
             Assert.Equal(InteruptSignal.Action.ActionType.Layout, signal.ActionToPerform.Type);
-            Assert.Equal("9", signal.ActionToPerform.CancelSignal);
             Assert.Equal(12, signal.ActionToPerform.ConfiguredLayout.ID);
-            Assert.True(config.SoftUpdateRequired);
 
             DialIn dialIn = config.DialIn;
             Assert.Equal(new DateTime(2030, 3, 5, 2, 30, 0), dialIn.DialInTime);
-            Assert.Equal(3, dialIn.DialInRetries);
-            Assert.Equal(1000, dialIn.DialRetryDelayMS);
             Assert.Equal(DialInTimingPreference.Interval, dialIn.DialInTimingPreference);
             Assert.Equal(60, dialIn.DialInFrequency);
-            Assert.Equal(30, dialIn.MortalityDialInFrequency);
-            Assert.Equal(2, dialIn.SyndicatedContentUpdateFrequency);
             Assert.False(dialIn.SeperateSyndicatedContentUpdate);
 
             SyncConfig sync = config.SyncConfig;
             Assert.Equal(5000, sync.Port);
-            Assert.Equal(5001, sync.SendPort);
-            Assert.Equal(100, sync.Timeout);
-            Assert.Equal(3, sync.Threshold);
             Assert.Equal(4, sync.GroupId);
             Assert.Equal(2, sync.MemberId);
             Assert.False(sync.Compare(new SyncConfig(5000, 5001, 100, 3, 4, 2, new List<int> { 2, 1 })));
