@@ -299,6 +299,7 @@ namespace SamsungMdcInterface
                     sendBuffer.Add(this.GetMDCSource(source));
 
                     this.SendCommand(sendBuffer);
+                    this.GetCurrentSource();
                 }
             }
             catch (Exception exception)

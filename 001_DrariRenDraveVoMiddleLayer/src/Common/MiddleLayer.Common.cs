@@ -6,9 +6,12 @@ using log4net;
 
 namespace DrariRen.DraveVo.MiddleLayer.Common
 {
+    [Serializable]
     public class HardwareControllerException : Exception
     {
         public HardwareControllerException() { }
+
+        protected HardwareControllerException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
 
         public HardwareControllerException(string message) : base(message) { }
 
