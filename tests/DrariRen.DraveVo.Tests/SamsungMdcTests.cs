@@ -207,6 +207,15 @@ namespace DrariRen.DraveVo.Tests
     {
         public readonly MdcProgram Program = new MdcProgram("power=1 source=0x14 volume=10 pip=0");
 
+        public MdcProgramFixture()
+        {
+            // created by the first call, the MdcWrapper asks the display for its source and volume;
+            // the display's answers are handled before any job runs
+            MdcWrapper display = Program.Wrapper;
+            MdcProgram.WaitFor(() => display.CurrentVolume == 10, 10, "volume report not stored");
+            Thread.Sleep(1000);
+        }
+
         public void Dispose()
         {
             Program.Dispose();
@@ -277,12 +286,12 @@ namespace DrariRen.DraveVo.Tests
         [Fact]
         public void Replies_StoreSourceAndVolume_AVolumeReportOffMagicNetMutes()
         {
-            // created by the first call, the MdcWrapper asks the display for its source and volume: PC at 10
-            MdcProgram.WaitFor(() => m_Display.CurrentVolume == 10, 10, "volume report not stored");
+            // the display was on PC at volume 10 when the MdcWrapper asked (see MdcProgramFixture)
+            Assert.Equal(10, m_Display.CurrentVolume);
             List<string> output = m_Program.Output;
             int report = output.FindIndex(l => l.Contains("query 0x12 answered 0x0a"));
-            Assert.True(report >= 0, string.Join("\n", output));
-            MdcProgram.WaitFor(() => m_Program.Output.Skip(report).Any(l => l.EndsWith("volume 0")), 5, "not muted");
+            Assert.True(report >= 0 && report + 1 < output.Count, string.Join("\n", output));
+            Assert.EndsWith("volume 0", output[report + 1]);
 
             m_Display.SetSource(Source.MagicNet);
             MdcProgram.WaitFor(() => m_Display.CurrentSource == MDCSource.MagicNet, 5, "source report not stored");
