@@ -43,6 +43,8 @@ namespace DrariRen.DraveVo.Tests
 
         public ModemTests()
         {
+            // Made first, so the controller's own instance is made (if it is not yet) before any change below.
+            Save(typeof(Controller), "m_Instance", null);
             Save(typeof(Modem), "m_Modem", null);
             Save(typeof(PlayerConfiguration), "m_Instance", PlayerConfiguration.Load());
             Save(typeof(DravevoServerTransactionLog), "_Usage", 0);
