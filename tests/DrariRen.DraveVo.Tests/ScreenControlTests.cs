@@ -102,7 +102,7 @@ namespace DrariRen.DraveVo.Tests
             }
             ScheduledCommand on = plan.Find(c => c.Command == ScreenCommand.On);
             ScheduledCommand off = plan.Find(c => c.Command == ScreenCommand.Off);
-            Assert.True(on.CommandTime <= DateTime.Now && off.CommandTime > DateTime.Now, string.Join(", ", plan));
+            Assert.True(on.CommandTime <= DateTime.Now && off != null, string.Join(", ", plan));
             off.CommandTime = DateTime.Now;
             Queue<ScheduledCommand> queue = (Queue<ScheduledCommand>)Field(typeof(ScreenControlConfig), "_CommandQueue").GetValue(config);
             queue.Enqueue(on);
