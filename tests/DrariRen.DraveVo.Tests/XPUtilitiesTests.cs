@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
+using DrariRen.DraveVo.MiddleLayer.Common;
+using log4net.Appender;
+using log4net.Core;
+using log4net.Repository.Hierarchy;
+using Microsoft.Win32;
+using Xunit;
+
+namespace DrariRen.DraveVo.Tests
+{
+    /// <summary>
+    /// The device utility plug-in XPUtilities as Utilities.Instance loads it, with the Windows calls
+    /// answered by the stand-ins of stubs/xputilities (their lines land in StubLog).
+    /// </summary>
+    public class XPUtilitiesTests : IDisposable
+    {
+        private static readonly FieldInfo UtilitiesField = typeof(Utilities).GetField("m_Utilities", BindingFlags.Static | BindingFlags.NonPublic);
+        private static readonly FieldInfo ControllerField = typeof(HardwareController).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic);
+
+        private readonly TestFolders folders = new TestFolders();
+        private readonly object savedUtilities = UtilitiesField.GetValue(null);
+        private readonly object savedController = ControllerField.GetValue(null);
+        private static readonly FieldInfo[] UtilitiesSettings = typeof(Settings.Utilities).GetFields(BindingFlags.Static | BindingFlags.Public);
+        private readonly object[] savedSettings = UtilitiesSettings.Select(f => f.GetValue(null)).ToArray();
+        private readonly List<Action> cleanUps = new List<Action>();
+        private readonly string stubLog;
+
+        public XPUtilitiesTests()
+        {
+            stubLog = folders.Root + "stubs.log";
+            Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", stubLog);
+            UtilitiesField.SetValue(null, null);
+            ControllerField.SetValue(null, null);
+            // The plug-in named as Settings.LoadSettings names it when the settings file has none.
+            foreach (FieldInfo setting in UtilitiesSettings)
+            {
+                setting.SetValue(null, ((SettingAttribute)setting.GetCustomAttributes(typeof(SettingAttribute), false)[0]).DefaultValue);
+            }
+        }
+
+        public void Dispose()
+        {
+            cleanUps.ForEach(a => a());
+            Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", null);
+            for (int i = 0; i < UtilitiesSettings.Length; i++) UtilitiesSettings[i].SetValue(null, savedSettings[i]);
+            UtilitiesField.SetValue(null, savedUtilities);
+            ControllerField.SetValue(null, savedController);
+            folders.Dispose();
+        }
+
+        private string StubLog
+        {
+            get { return File.Exists(stubLog) ? File.ReadAllText(stubLog) : string.Empty; }
+        }
+
+        /// <summary>Collects what the named class logs until the test ends.</summary>
+        private MemoryAppender Capture(Type loggingClass)
+        {
+            MemoryAppender appender = new MemoryAppender();
+            Logger logger = (Logger)log4net.LogManager.GetLogger(loggingClass).Logger;
+            Level level = logger.Level;
+            bool configured = logger.Hierarchy.Configured;
+            logger.Level = Level.All;
+            logger.AddAppender(appender);
+            logger.Hierarchy.Configured = true;
+            cleanUps.Add(() => { logger.RemoveAppender(appender); logger.Level = level; logger.Hierarchy.Configured = configured; });
+            return appender;
+        }
+
+        [Fact]
+        public void ExternalIdIsTheHardwareIdWhenTheRegistryHoldsNone()
+        {
+            Assert.Equal("", RegistryHelper.GetUserValue("SOFTWARE\\DrariRen\\Settings", "ExternalID", ""));
+            FieldInfo[] machine = typeof(Settings.Machine).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            object[] saved = machine.Select(f => f.GetValue(null)).ToArray();
+            cleanUps.Add(() => { for (int i = 0; i < machine.Length; i++) if (!machine[i].IsInitOnly) machine[i].SetValue(null, saved[i]); });
+            Settings.Machine.ExternalID = null;
+
+            typeof(Settings).GetMethod("LoadMachineSettings", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+
+            // A network adapter's physical address of this machine.
+            string[] addresses = Directory.GetDirectories("/sys/class/net")
+                .Select(d => File.ReadAllText(d + "/address").Trim().Replace(":", "").ToUpperInvariant()).ToArray();
+            Assert.Contains(Settings.Machine.ExternalID, addresses);
+            Assert.NotEqual("000000000000", Settings.Machine.ExternalID);
+        }
+
+        [Fact]
+        public void SetLocalTimeHandsTheTimeToKernel32AndGivesBackItsAnswer()
+        {
+            Assert.True(Utilities.Instance.SetLocalTime(new DateTime(2027, 3, 4, 5, 6, 7, 890)));
+            Assert.Contains("kernel32 SetLocalTime 2027-03-04 05:06:07.890", StubLog);
+
+            // A time the Windows call refuses (before 1601) comes back as false.
+            Assert.False(Utilities.Instance.SetLocalTime(new DateTime(1500, 1, 1)));
+        }
+
+        [Fact]
+        public void ResetAsksForAForcedRestartWithTheShutdownPrivilegeEnabled()
+        {
+            Utilities.Instance.Reset();
+
+            string log = StubLog;
+            Assert.Contains("advapi32 AdjustTokenPrivileges SeShutdownPrivilege enabled", log);
+            Assert.Contains("user32 ExitWindowsEx flags 0x6 (reboot, forced)", log);
+            Assert.True(log.IndexOf("AdjustTokenPrivileges") < log.IndexOf("ExitWindowsEx"));
+        }
+
+        [Fact]
+        public void InstallFontCopiesTheFileToTheFontsFolderLoadsAndRegistersIt()
+        {
+            string name = "xputilities-test-" + Guid.NewGuid().ToString("N") + ".ttf";
+            folders.Write("Media/Font/" + name, "\0\u0001\0\0 a TrueType header");
+            string fontsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
+            string installed = Path.Combine(fontsFolder, name);
+            const string fontsKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts";
+            // Whatever the install creates is taken away again: the file, a new fonts folder, the
+            // registry value or the first key it had to create.
+            bool folderExisted = Directory.Exists(fontsFolder);
+            string[] parts = fontsKey.Split('\\');
+            string createdKey = Enumerable.Range(1, parts.Length).Select(n => string.Join("\\", parts, 0, n))
+                .FirstOrDefault(k => { using (RegistryKey key = Registry.LocalMachine.OpenSubKey(k)) return key == null; });
+            cleanUps.Add(() =>
+            {
+                File.Delete(installed);
+                if (!folderExisted && Directory.Exists(fontsFolder)) Directory.Delete(fontsFolder);
+                if (createdKey != null) Registry.LocalMachine.DeleteSubKeyTree(createdKey, false);
+                else using (RegistryKey fonts = Registry.LocalMachine.OpenSubKey(fontsKey, true)) fonts.DeleteValue("XPUtilities Test (TrueType)", false);
+            });
+
+            string fileName = string.Empty;
+            Assert.True(Utilities.Instance.InstallFont(Settings.FileSystem.FontDirectory + name, "XPUtilities Test (TrueType)", ref fileName));
+
+            Assert.Equal(name, fileName);
+            Assert.True(File.Exists(installed));
+            Assert.Contains("gdi32 AddFontResourceW " + installed + ": 1 font(s)", StubLog);
+            using (RegistryKey fonts = Registry.LocalMachine.OpenSubKey(fontsKey))
+            {
+                Assert.Equal(name, fonts.GetValue("XPUtilities Test (TrueType)"));
+            }
+        }
+
+        [Fact]
+        public void SystemInformationIsGatheredComparedAndWrittenAsXml()
+        {
+            SystemInformation info = Utilities.Instance.GetSystemInformation();
+
+            string memTotal = File.ReadAllLines("/proc/meminfo").First(l => l.StartsWith("MemTotal:"));
+            Assert.Equal(long.Parse(memTotal.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1]) * 1024, long.Parse(info.Hardware.Memory.TotalBytes));
+            Assert.Contains(info.Hardware.Drives, d => d.Name == "/" && d.TotalBytes > 0 && d.AvailableBytes > 0);
+            Assert.NotEmpty(info.Hardware.GraphicsControllers);
+            Assert.All(info.Hardware.GraphicsControllers, g => Assert.True(int.Parse(g.ResolutionX) > 0 && int.Parse(g.ResolutionY) > 0));
+            Assert.Equal(Environment.OSVersion.Version.ToString(), info.Software.OperatingSystem.Version);
+            Assert.Equal(Environment.Version.ToString(), info.Software.DotNetFramework.Version);
+
+            // As the SignController keeps it: written as XML, read back as the previous one and
+            // compared with a new snapshot.
+            XmlSerializer xml = new XmlSerializer(typeof(SystemInformation));
+            using (StreamWriter writer = new StreamWriter(Settings.FileSystem.TempDirectory + "systeminformation.xml", false))
+            {
+                xml.Serialize(writer, info);
+            }
+            SystemInformation previous;
+            using (StreamReader reader = new StreamReader(Settings.FileSystem.TempDirectory + "systeminformation.xml"))
+            {
+                previous = (SystemInformation)xml.Deserialize(reader);
+            }
+            Assert.Equal(info.Hardware.Drives.Count, previous.Hardware.Drives.Count);
+            SystemInformation delta = SystemInformation.GetDelta(previous, Utilities.Instance.GetSystemInformation());
+            Assert.Null(delta.Hardware.Memory.TotalBytes);
+            Assert.Empty(delta.Hardware.GraphicsControllers);
+            Assert.Null(delta.Software.OperatingSystem.Version);
+        }
+
+        [Fact]
+        public void MissingPlugInFileGivesNullAndIsLogged()
+        {
+            MemoryAppender log = Capture(typeof(Utilities));
+            Settings.Utilities.DeviceUtilityAssemblyName = "NoSuchUtilities.dll";
+
+            Assert.Null(Utilities.Instance);
+            Assert.Contains(log.GetEvents(), e => e.RenderedMessage.Contains("NoSuchUtilities.dll is not in the application directory"));
+        }
+
+        [Fact]
+        public void FacadeGivesUpAfterItsRetriesWhenTheMdcControllerIsNotRunning()
+        {
+            MemoryAppender log = Capture(typeof(HardwareController));
+
+            Assert.False(HardwareController.ScreenOn());
+            Assert.Equal(10, log.GetEvents().Count(e => e.Level == Level.Error));
+        }
+    }
+}
