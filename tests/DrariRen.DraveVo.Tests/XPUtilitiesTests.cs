@@ -178,6 +178,30 @@ namespace DrariRen.DraveVo.Tests
         }
 
         [Fact]
+        public void DisplayCommandsGoThroughThePlugInToTheMdcControllerAndTheDisplay()
+        {
+            // The display shows MagicNet (where PIP is offered) at volume 10.
+            using (MdcProgram program = new MdcProgram("power=1 source=0x20 volume=10 pip=0"))
+            {
+                Assert.True(HardwareController.ScreenOff());
+                Assert.StartsWith("power=0 ", program.Display);
+                Assert.True(HardwareController.ScreenOn());
+                Assert.StartsWith("power=1 ", program.Display);
+
+                MdcProgram.WaitFor(() => program.Wrapper.CurrentSource == 0x20, 10, "source report not stored");
+                Assert.True(HardwareController.PIPOn(100, 300, 640, 480, Source.HDMI));
+                Assert.Contains(" pip=1 pip_x=100 pip_y=300 pip_w=640 pip_h=480 pip_source=0x21", program.Display);
+                Assert.True(HardwareController.PIPOff());
+                Assert.Contains(" pip=0", program.Display);
+
+                Assert.True(HardwareController.SetVolume(30));
+                Assert.Contains(" volume=30 ", program.Display);
+                Assert.True(HardwareController.SwitchInput(Source.HDMI));
+                Assert.Contains(" source=0x21 volume=0 ", program.Display);
+            }
+        }
+
+        [Fact]
         public void MissingPlugInFileGivesNullAndIsLogged()
         {
             MemoryAppender log = Capture(typeof(Utilities));
