@@ -119,8 +119,76 @@ namespace DrariRen.DraveVo.Tests
                 Assert.False(Directory.Exists(root + "Media/Syndicated/gone"));
                 // the media player told to pick up the new content and settings
                 Assert.True(SignControllerFixture.WaitFor(() => f.Messages.Contains("RestartPlaylist") && f.Messages.Contains("RestartPlayerControl"), 2000), string.Join(",", f.Messages));
+                Assert.False(PlayerConfiguration.Instance.SoftUpdateRequired);
                 Assert.Single(f.Received("uploadsysteminfo.asp"));
                 Assert.Contains(requests, r => r.StartsWith("GET /logbandwidth.asp?s=SN-42"));
+            }
+        }
+
+        /// <summary>The player's own configuration from an earlier run: one try, no wait between tries.</summary>
+        private const string LocalConfig = "<Application><Schedule><DefaultLayout ID=\"7\" IsDeployed=\"1\">Main</DefaultLayout></Schedule>" +
+            "<DialIn><DialRetries>1</DialRetries><DialRetryDelayMS>10</DialRetryDelayMS></DialIn></Application>";
+
+        [Fact]
+        public void UnreachableServerFailsTheUpdateAndKeepsTheLocalConfiguration()
+        {
+            using (var f = new SignControllerFixture())
+            {
+                string config = f.Folders.Write("Config/config.xml", LocalConfig);
+                var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                probe.Start();
+                f.WriteConfig("127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port);
+                probe.Stop();
+                var controller = Registered(f);
+                string status = string.Empty;
+                controller.PlayerStatus += e => status += e.Message + "\n";
+
+                Assert.False(Bootup(controller));
+
+                Assert.Empty(f.Requests);
+                Assert.Equal(LocalConfig, File.ReadAllText(config));
+                Assert.Contains("Failed to process updates", status);
+                Assert.Empty(f.Messages);
+            }
+        }
+
+        [Theory]
+        [InlineData("media/clip.mp4", "tampered")] // a CRC mismatch
+        [InlineData("media/loop.xml", null)]        // a missing playlist
+        public void ContentThatCannotBeFetchedIntactLeavesTheLayoutUndeployed(string serverFile, string replacement)
+        {
+            using (var f = new SignControllerFixture())
+            {
+                f.Folders.Write("Config/config.xml", LocalConfig);
+                ServeContent(f);
+                if (replacement == null) File.Delete(f.ServerFolder + serverFile);
+                else f.Serve(serverFile, replacement);
+                var controller = Registered(f);
+
+                Assert.False(Bootup(controller));
+
+                string root = f.Folders.Root;
+                Assert.Contains("GET /layoutdeployed.asp?slid=7&deployed=False", f.Requests);
+                Assert.False(File.Exists(root + "Config/Main.l"));
+                Assert.False(File.Exists(root + "Media/clip.mp4"));
+                Assert.Equal(LocalConfig, File.ReadAllText(root + "Config/config.xml"));
+                Assert.DoesNotContain("RestartPlaylist", f.Messages);
+            }
+        }
+
+        [Fact]
+        public void MediaPlayerNotListeningKeepsTheSettingsRestartPending()
+        {
+            using (var f = new SignControllerFixture())
+            {
+                f.StopMediaPlayer();
+                ServeContent(f);
+                var controller = Registered(f);
+
+                Assert.True(Bootup(controller));
+
+                Assert.True(File.Exists(f.Folders.Root + "Config/Main.l"));
+                Assert.True(PlayerConfiguration.Instance.SoftUpdateRequired);
             }
         }
     }
