@@ -105,7 +105,7 @@ namespace DrariRen.DraveVo.Tests
                 Assert.Equal("background", File.ReadAllText(root + "Media/bg.jpg"));
                 Assert.Equal("video", File.ReadAllText(root + "Media/clip.mp4"));
                 Assert.Equal("css", File.ReadAllText(root + "Media/style.css"));
-                Assert.Contains("GET /media/logo.png", requests);
+                Assert.Equal("logo", File.ReadAllText(root + "Media/logo.png"));
                 Assert.Equal("font", File.ReadAllText(root + "Media/Font/brand.ttf"));
                 Assert.Contains("InstallFont brand.ttf Brand", f.Device.Calls);
                 Assert.True(File.Exists(root + "Media/Widgets/clock/widget.xml"));
@@ -122,6 +122,32 @@ namespace DrariRen.DraveVo.Tests
                 Assert.False(PlayerConfiguration.Instance.SoftUpdateRequired);
                 Assert.Single(f.Received("uploadsysteminfo.asp"));
                 Assert.Contains(requests, r => r.StartsWith("GET /logbandwidth.asp?s=SN-42"));
+            }
+        }
+
+        [Fact]
+        public void UpdatesThatUploadLogsKeepTheServerConnectionUsable()
+        {
+            using (var f = new SignControllerFixture())
+            {
+                ServeContent(f, "<Logging><UploadLogs>true</UploadLogs></Logging>");
+                f.Serve("getconfig.asp", File.ReadAllText(f.ServerFolder + "bootup.asp"));
+                f.Serve("logfileupload.asp", "1");
+                var controller = Registered(f);
+                Assert.True(Bootup(controller));
+
+                for (int i = 0; i < 2; i++)
+                {
+                    bool result = false;
+                    var update = new System.Threading.Thread(() => result = controller.PerformUpdate()) { IsBackground = true };
+                    update.Start();
+                    Assert.True(update.Join(15000) && result, "regular update " + (i + 1));
+                }
+
+                byte[][] uploads = f.Received("logfileupload.asp");
+                Assert.Equal(3, uploads.Length);
+                Assert.Contains("Content-Type: application/octet-stream\r\n\r\nPK", Encoding.ASCII.GetString(uploads[2]));
+                Assert.Equal(3, f.Requests.Count(r => r.StartsWith("GET /logbandwidth.asp?s=SN-42")));
             }
         }
 

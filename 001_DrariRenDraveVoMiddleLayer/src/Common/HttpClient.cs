@@ -906,6 +906,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             System.IO.Stream responseStream = response.GetResponseStream();
             StreamReader responseReader = new StreamReader(responseStream);
             string responseContents = responseReader.ReadToEnd();
+            response.Close();
 
             success = (responseContents == "1" ? true : false);
 

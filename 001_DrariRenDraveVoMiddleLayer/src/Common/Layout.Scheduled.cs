@@ -213,6 +213,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                             break;
 
                         case MediaWindowType.StaticImage:
+                        case MediaWindowType.GenericImage:
+                        case MediaWindowType.Counter:
                             string imageFile = string.Empty;
                             window.Properties.TryGetValue("Image", out imageFile);
                             if ((imageFile != null) && (imageFile != string.Empty) && (imageFile != "None") && (imageFile != "-1"))

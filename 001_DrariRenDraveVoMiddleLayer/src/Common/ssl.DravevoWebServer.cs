@@ -427,6 +427,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 Stream strm = response.GetResponseStream();
                 StreamReader sr = new StreamReader(strm);
                 string xmlString = sr.ReadToEnd();
+                response.Close();
 
                 XmlDocument xmlResponse = null;
                 try
