@@ -178,6 +178,7 @@ namespace DrariRen.DraveVo.Tests
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["APPDATA"] = AppData.TrimEnd('/');
             info.EnvironmentVariables["HOME"] = Folders.Root + "Home";
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Folders.Root + "Home/machine-registry";
             // The player's external id, as the device-utility plug-in would have stored it.
             string settingsKey = Folders.Root + "Home/.mono/registry/CurrentUser/software/drariren/settings/";
             Directory.CreateDirectory(settingsKey);
