@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
+using DrariRen.DraveVo.MiddleLayer.Common;
 using Xunit;
 
 namespace DrariRen.DraveVo.Tests
@@ -32,6 +34,28 @@ namespace DrariRen.DraveVo.Tests
                 Assert.Equal("activation-image", File.ReadAllText(f.Folders.Root + "Media/ActivationContent.jpg"));
                 Assert.Contains("ActivationContent.jpg", File.ReadAllText(f.Folders.Root + "Config/default.xml"));
                 Assert.Contains("RestartPlaylist", f.Messages);
+            }
+        }
+
+        [Fact]
+        public void ActivationCodeRequestsAnsweredWithoutACodeLeaveTheServerReachable()
+        {
+            using (var f = new SignControllerFixture())
+            {
+                f.Serve("player.sl/registerplayer", "<player />");
+                f.LoadSettings();
+                var server = new DravevoWebServer();
+                bool connected = false;
+                var tries = new Thread(() =>
+                {
+                    for (int i = 0; i < 3; i++) server.GetActivationCode();
+                    connected = server.TestConnection();
+                }) { IsBackground = true };
+                tries.Start();
+
+                Assert.True(tries.Join(15000) && connected);
+                Assert.Equal(3, f.Received("registerplayer").Length);
+                Assert.True(string.IsNullOrEmpty(Settings.Machine.ActivationCode));
             }
         }
     }
