@@ -24,6 +24,9 @@ namespace DrariRen.DraveVo.Tests
     /// StartProgram() runs the real start program in a child process with its own HOME (so its
     /// registry) and APPDATA. Dispose stops the controller's threads, the listener and processes, and
     /// puts back the statics, the registry values and APPDATA.
+    /// Don't call Start() in-process: the registered start queues a thread-pool item that polls
+    /// PlayerConfiguration.Instance for ever, and an edition change calls Environment.Exit; run the
+    /// program (StartProgram) for those, or drive the worker's methods (Call) on Controller().
     /// </summary>
     public class SignControllerFixture : IDisposable
     {
