@@ -88,6 +88,10 @@ namespace DrariRen.DraveVo.Tests
                 f.Folders.Write("Media/stale.jpg", "old");
                 f.Folders.Write("Config/old.l", "<Layout />");
                 Directory.CreateDirectory(root + "Media/Syndicated/gone");
+                Directory.CreateDirectory(root + "Media/Syndicated/news");
+                f.Folders.Write("Media/Syndicated/news/dropped.jpg", "old item");
+                string oldLog = f.Folders.Write("Logs/SignController.log" + DateTime.Now.AddDays(-8).ToString("yyyyMMdd"), "old");
+                string recentLog = f.Folders.Write("Logs/SignController.log" + DateTime.Now.AddDays(-6).ToString("yyyyMMdd"), "recent");
                 var controller = Registered(f);
 
                 Assert.True(Bootup(controller));
@@ -117,6 +121,9 @@ namespace DrariRen.DraveVo.Tests
                 Assert.False(File.Exists(root + "Media/stale.jpg"));
                 Assert.False(File.Exists(root + "Config/old.l"));
                 Assert.False(Directory.Exists(root + "Media/Syndicated/gone"));
+                Assert.False(File.Exists(root + "Media/Syndicated/news/dropped.jpg"));
+                Assert.False(File.Exists(oldLog));
+                Assert.True(File.Exists(recentLog));
                 // the media player told to pick up the new content and settings
                 Assert.True(SignControllerFixture.WaitFor(() => f.Messages.Contains("RestartPlaylist") && f.Messages.Contains("RestartPlayerControl"), 2000), string.Join(",", f.Messages));
                 Assert.False(PlayerConfiguration.Instance.SoftUpdateRequired);
