@@ -34,6 +34,7 @@ namespace DrariRen.DraveVo.Tests
                 Assert.Equal("activation-image", File.ReadAllText(f.Folders.Root + "Media/ActivationContent.jpg"));
                 Assert.Contains("ActivationContent.jpg", File.ReadAllText(f.Folders.Root + "Config/default.xml"));
                 Assert.Contains("RestartPlaylist", f.Messages);
+                Assert.Contains("Checking registration with server", File.ReadAllText(f.Folders.Root + "Logs/SignController.log"));
             }
         }
 
