@@ -219,6 +219,7 @@ namespace DrariRen.DraveVo.Tests
             Process server = Process.Start(info);
             m_Processes.Add(server);
             server.StandardOutput.ReadLine(); // the "listening" line: the port is open
+            new Thread(() => server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
             server.ErrorDataReceived += (s, e) => { };
             server.BeginErrorReadLine();
             return port;
