@@ -1354,6 +1354,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                             }
 
                             m_HasUpdated = false;
+                            m_MediaPlayerRestarted = false;
                         }
                     }
 
