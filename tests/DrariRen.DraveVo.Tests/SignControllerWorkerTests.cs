@@ -82,6 +82,26 @@ namespace DrariRen.DraveVo.Tests
             return "<Schedule><DefaultLayout ID=\"5\" IsDeployed=\"1\">Main</DefaultLayout></Schedule>";
         }
 
+        /// <summary>
+        /// The real device-utility plug-in (XPUtilities.dll with its Windows stand-ins) in place of
+        /// the fixture's recorder; Log is what the stand-ins were asked.
+        /// </summary>
+        private sealed class PlugIn : IDisposable
+        {
+            public readonly string LogFile;
+
+            public PlugIn(SignControllerFixture f)
+            {
+                LogFile = f.Folders.Root + "xputilities.log";
+                Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", LogFile);
+                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
+            }
+
+            public string Log { get { return File.Exists(LogFile) ? File.ReadAllText(LogFile) : string.Empty; } }
+
+            public void Dispose() { Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", null); }
+        }
+
         /// <summary>What SignController logs (the log file only takes errors), for the times it plans.</summary>
         private sealed class LogCapture : IDisposable
         {
@@ -125,6 +145,7 @@ namespace DrariRen.DraveVo.Tests
         public void DialInsRunRegularUpdatesThatUploadCachesSetTheClockAndFetchInterruptLayouts()
         {
             using (var f = new SignControllerFixture())
+            using (var plugIn = new PlugIn(f))
             using (var log = new LogCapture())
             {
                 foreach (string page in new[] { "logimpression.asp", "logfileupload.asp", "logbandwidth.asp" }) f.Serve(page, "1");
@@ -148,7 +169,7 @@ namespace DrariRen.DraveVo.Tests
                 string[] requests = f.Requests;
                 Assert.Contains("GET /getconfig.asp?SerialNo=SN-42&Id=" + f.Device.HardwareId, requests);
                 // the server's time applied through the device utilities
-                Assert.Contains(f.Device.Calls, call => call.StartsWith("SetLocalTime "));
+                Assert.Contains("kernel32 SetLocalTime ", plugIn.Log);
                 Assert.True(Settings.HaveServerTime);
                 // the cached impressions of an earlier day uploaded, then the cache removed
                 Assert.Contains("GET /logimpression.asp?s=SN-42&t=" + shown.ToString("yyyyMMddHHmmss") + "&d=15&n=ad.jpg&m=0", requests);
@@ -183,6 +204,7 @@ namespace DrariRen.DraveVo.Tests
                 f.Serve("checkin.asp", "1");
                 f.Serve("uploadsysteminfo.asp", "1");
                 SC c = Registered(f);
+                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
                 PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency = 30;
 
                 // the health worker plans its first check-in MortalityCheckFrequency minutes ahead ...
@@ -198,9 +220,9 @@ namespace DrariRen.DraveVo.Tests
 
                 // the system-information worker's daily round: gathered, saved with its delta, uploaded
                 Assert.True((bool)SignControllerFixture.Call(c, "SendSystemConfiguration"));
-                Assert.Contains("GetSystemInformation", f.Device.Calls);
                 string saved = File.ReadAllText(f.Folders.Root + "Temp/systeminformation.xml");
                 Assert.Contains("<SystemInformation", saved);
+                Assert.Contains("<OperatingSystem", saved);
                 Assert.Contains("<SystemInformation", File.ReadAllText(f.Folders.Root + "Temp/deltasysteminformation.xml"));
                 Assert.Contains("POST /uploadsysteminfo.asp?serialno=SN-42", f.Requests);
                 Assert.Contains("<SystemInformation", Encoding.UTF8.GetString(f.Received("uploadsysteminfo.asp").Single()));
@@ -245,6 +267,7 @@ namespace DrariRen.DraveVo.Tests
         public void NightlyRebootResetsTheDeviceAtTheRebootTime()
         {
             using (var f = new SignControllerFixture())
+            using (var plugIn = new PlugIn(f))
             {
                 SC c = Registered(f);
                 DateTime now = DateTime.Now;
@@ -252,7 +275,7 @@ namespace DrariRen.DraveVo.Tests
 
                 Assert.True(Run(c, "RebootWorker", "m_RebootThread").Join(10000));
 
-                Assert.Contains("Reset", f.Device.Calls);
+                Assert.Contains("user32 ExitWindowsEx flags 0x6 (reboot, forced)", plugIn.Log);
                 Assert.True(DateTime.Now >= now.AddSeconds(1));
                 // no update may start behind the reboot
                 Assert.True((bool)Field(c, "m_IsConnectionLocked"));
