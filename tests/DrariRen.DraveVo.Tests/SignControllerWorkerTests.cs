@@ -282,27 +282,12 @@ namespace DrariRen.DraveVo.Tests
             }
         }
 
-        /// <summary>The display behind HardwareController (the MDC controller's service), as a recorder.</summary>
-        private class RecordingDisplay : IHardwareController
-        {
-            public readonly List<string> Calls = new List<string>();
-            private bool Record(string call) { lock (Calls) Calls.Add(call); return true; }
-            public string[] Seen { get { lock (Calls) return Calls.ToArray(); } }
-            public bool ScreenOn() { return Record("ScreenOn"); }
-            public bool ScreenOff() { return Record("ScreenOff"); }
-            public bool PIPOn(int x, int y, int width, int height, Source source) { return Record("PIPOn"); }
-            public bool PIPOff() { return Record("PIPOff"); }
-            public bool SetSource(Source source) { return Record("SetSource " + source); }
-            public bool SetVolume(int volume) { return Record("SetVolume " + volume); }
-        }
-
         [Fact]
         public void RegisteredStartPowersOnRunsThePlansCommandsAndSwitchesToTheDefaultInput()
         {
             using (var f = new SignControllerFixture())
+            using (var mdc = new MdcProgram("power=0 source=0x14 volume=10 pip=0"))
             {
-                var display = new RecordingDisplay();
-                SignControllerFixture.SetStatic(typeof(HardwareController), "m_Instance", display);
                 DateTime now = DateTime.Now;
                 DateTime on = now.AddMinutes(-1) < now.Date ? now.Date : now.AddMinutes(-1);
                 on = on.AddSeconds(-on.Second).AddTicks(-(on.Ticks % TimeSpan.TicksPerSecond));
@@ -311,23 +296,26 @@ namespace DrariRen.DraveVo.Tests
                     "<DialIn><DialRetries>1</DialRetries><DialRetryDelayMS>600000</DialRetryDelayMS></DialIn>" +
                     "<screencontrol type=\"simple\"><screencontrolplan on=\"" + on.ToString("HH:mm") + "\" duration=\"120\" days=\"127\" /></screencontrol></Application>");
                 SC c = Registered(f);
+                // the display through the device-utility plug-in and the MDC controller
+                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
                 Settings.Machine.RebootTime = now.AddHours(-1);
+                Func<int> screenOn = () => mdc.Output.Count(line => line.Contains("screen on"));
 
                 SignControllerFixture.Call(c, "PerformRegisteredStartup");
 
                 // PowerOn at start, then the plan's On at once and its Off queued for the end of the plan
                 Func<ScheduledCommand> current = () => (ScheduledCommand)Field(c, "m_CurrentCommand");
-                Assert.True(SignControllerFixture.WaitFor(() => current() != null && current().Command == ScreenCommand.Off, 10000), string.Join(",", display.Seen));
-                Assert.Equal(new[] { "ScreenOn", "ScreenOn" }, display.Seen.Take(2));
+                Assert.True(SignControllerFixture.WaitFor(() => current() != null && current().Command == ScreenCommand.Off && screenOn() == 2, 20000), string.Join("\n", mdc.Output));
+                Assert.StartsWith("power=1 ", mdc.Display);
                 Assert.Equal(on.AddMinutes(120).AddSeconds(59), current().CommandTime);
                 // the Off's timer fires at that time; run its work now
                 ((Timer)Field(c, "m_HardwareControlCommandTimer")).Dispose();
                 SignControllerFixture.Call(c, "RunHardwareControlCommand", (object)null);
-                Assert.Contains("ScreenOff", display.Seen);
+                Assert.StartsWith("power=0 ", mdc.Display);
                 Assert.True(SignControllerFixture.WaitFor(() => current().Command == ScreenCommand.On, 5000));
 
                 // the default input, once the media player has had time to start
-                Assert.True(SignControllerFixture.WaitFor(() => display.Seen.Contains("SetSource HDMI"), 15000), string.Join(",", display.Seen));
+                Assert.True(SignControllerFixture.WaitFor(() => mdc.Display.Contains(" source=0x21 "), 15000), mdc.Display);
             }
         }
 
