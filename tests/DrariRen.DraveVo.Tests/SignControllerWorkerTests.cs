@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -251,6 +250,7 @@ namespace DrariRen.DraveVo.Tests
                 Settings.Machine.Edition = DravevoClientEdition.SignController;
                 Assert.True((bool)SignControllerFixture.Call(c, "GetPlayerConfigurationFromServer", false));
 
+                // (the update runs inside the update worker's round; any thread field lets the fixture stop it)
                 Thread update = Run(c, "UpdateApplication", "m_RssUpdateThread");
                 string upgrade = f.AppData + "dravevo/Upgrade/";
                 Assert.True(SignControllerFixture.WaitFor(() => File.Exists(upgrade + "Player.exe") && Sleeping(update), 10000));
