@@ -24,6 +24,9 @@ namespace DrariRen.DraveVo.Tests
     /// StartProgram() runs the real start program in a child process with its own HOME (so its
     /// registry) and APPDATA. Dispose stops the controller's threads, the listener and processes, and
     /// puts back the statics, the registry values and APPDATA.
+    /// Don't call Start() in-process: the registered start queues a thread-pool item that polls
+    /// PlayerConfiguration.Instance for ever, and an edition change calls Environment.Exit; run the
+    /// program (StartProgram) for those, or drive the worker's methods (Call) on Controller().
     /// </summary>
     public class SignControllerFixture : IDisposable
     {
@@ -178,6 +181,7 @@ namespace DrariRen.DraveVo.Tests
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["APPDATA"] = AppData.TrimEnd('/');
             info.EnvironmentVariables["HOME"] = Folders.Root + "Home";
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Folders.Root + "Home/machine-registry";
             // The player's external id, as the device-utility plug-in would have stored it.
             string settingsKey = Folders.Root + "Home/.mono/registry/CurrentUser/software/drariren/settings/";
             Directory.CreateDirectory(settingsKey);
@@ -215,6 +219,7 @@ namespace DrariRen.DraveVo.Tests
             Process server = Process.Start(info);
             m_Processes.Add(server);
             server.StandardOutput.ReadLine(); // the "listening" line: the port is open
+            new Thread(() => server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
             server.ErrorDataReceived += (s, e) => { };
             server.BeginErrorReadLine();
             return port;
