@@ -1675,7 +1675,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 }
                 
                 // Offset of the local time from UTC
-                TimeSpan ofs = date.Subtract(DateTime.UtcNow);
+                TimeSpan ofs = date.Subtract(date.ToUniversalTime());
                 
                 // Send the update to the Portal
                 result = m_DravevoServer.LogBandwidthUsage(localUsage, serialNumber, otherUsage, ofs);

@@ -162,13 +162,15 @@ namespace DrariRen.DraveVo.Tests
             server.Bootup(new Version(1, 0), DravevoClientEdition.Display);
             Assert.Equal(Imsi, Requests("/bootup.asp").Single().Query["imsi"]);
 
-            DateTime date = DateTime.Now;
+            DateTime date = DateTime.Now.AddMinutes(-5); // the round began five minutes ago
             typeof(Controller).GetMethod("LogBandwidthUsage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(NewController(), new object[] { date });
 
             NameValueCollection query = Requests("/logbandwidth.asp").Single().Query;
             Assert.Equal(Imsi, query["imsi"]);
             // What the link had carried by then: at least the calls so far, at most its total now.
             Assert.InRange(int.Parse(query["m"]), 1, Modem.Instance.GetUsageForMonth(date));
+            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(date);
+            Assert.Equal(string.Format("{0}:{1}:{2}", offset.Hours, offset.Minutes, offset.Seconds), query["tz"]);
         }
 
         [Theory]

@@ -215,9 +215,11 @@ namespace DrariRen.DraveVo.Tests
         public void FacadeGivesUpAfterItsRetriesWhenTheMdcControllerIsNotRunning()
         {
             MemoryAppender log = Capture(typeof(HardwareController));
+            string thread = System.Threading.Thread.CurrentThread.Name ?? System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
 
             Assert.False(HardwareController.ScreenOn());
-            Assert.Equal(10, log.GetEvents().Count(e => e.Level == Level.Error));
+            // Only this call's attempts: workers of earlier tests may still log through the facade.
+            Assert.Equal(10, log.GetEvents().Count(e => e.Level == Level.Error && e.ThreadName == thread));
         }
     }
 }
