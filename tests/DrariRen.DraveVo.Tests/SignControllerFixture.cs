@@ -39,7 +39,7 @@ namespace DrariRen.DraveVo.Tests
         public readonly List<string> MediaPlayerMessages = new List<string>();
         public int ServerPort { get; private set; }
 
-        private readonly Dictionary<FieldInfo, object> m_Statics = new Dictionary<FieldInfo, object>();
+        private readonly StaticState m_Statics;
         private readonly Dictionary<string, Dictionary<string, object>> m_Registry = new Dictionary<string, Dictionary<string, object>>();
         private readonly string m_OldAppData;
         private readonly bool m_Log4NetConfigured;
@@ -49,10 +49,7 @@ namespace DrariRen.DraveVo.Tests
 
         public SignControllerFixture()
         {
-            foreach (Type type in new[] { typeof(Settings), typeof(PlayerConfiguration), typeof(SC), typeof(DeviceUtilities), typeof(Modem), typeof(HardwareController) })
-            {
-                SnapshotStatics(type);
-            }
+            m_Statics = new StaticState(typeof(Settings), typeof(PlayerConfiguration), typeof(SC), typeof(DeviceUtilities), typeof(Modem), typeof(HardwareController));
             Folders = new TestFolders();
             AppData = Folders.Root + "AppData/";
             ServerFolder = Folders.Root + "Server/";
@@ -74,9 +71,9 @@ namespace DrariRen.DraveVo.Tests
             Serve("testconnection.asp", "1");
             ServerPort = StartServer();
             StartMediaPlayer();
-            SetStatic(typeof(DeviceUtilities), "m_Utilities", Device);
-            SetStatic(typeof(PlayerConfiguration), "m_Instance", null);
-            SetStatic(typeof(Settings), "settingsXMLDoc", null);
+            StaticState.Set(typeof(DeviceUtilities), "m_Utilities", Device);
+            StaticState.Set(typeof(PlayerConfiguration), "m_Instance", null);
+            StaticState.Set(typeof(Settings), "settingsXMLDoc", null);
             WriteConfig("127.0.0.1:" + ServerPort);
         }
 
@@ -95,19 +92,19 @@ namespace DrariRen.DraveVo.Tests
         /// <summary>What the start program does before it touches SignController.Instance.</summary>
         public void LoadSettings()
         {
-            SetStatic(typeof(Settings), "settingsXMLDoc", null);
+            StaticState.Set(typeof(Settings), "settingsXMLDoc", null);
             Settings.Application.Type = ApplicationType.SignController;
             Settings.LoadSettings(typeof(Settings));
             Settings.Machine.Edition = DravevoClientEdition.Display;
-            SetStatic(typeof(Settings.Machine), "_EditionLoaded", true);
+            StaticState.Set(typeof(Settings.Machine), "_EditionLoaded", true);
         }
 
         /// <summary>A fresh controller, built as the static constructor builds it, set as SignController.Instance.</summary>
         public SC Controller()
         {
-            SetStatic(typeof(PlayerConfiguration), "m_Instance", null);
+            StaticState.Set(typeof(PlayerConfiguration), "m_Instance", null);
             var controller = (SC)Activator.CreateInstance(typeof(SC), true);
-            SetStatic(typeof(SC), "m_Instance", controller);
+            StaticState.Set(typeof(SC), "m_Instance", controller);
             m_Controllers.Add(controller);
             return controller;
         }
@@ -262,23 +259,6 @@ namespace DrariRen.DraveVo.Tests
             get { lock (MediaPlayerMessages) return MediaPlayerMessages.ToArray(); }
         }
 
-        private void SnapshotStatics(Type type)
-        {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsLiteral && !f.IsInitOnly) m_Statics[f] = f.GetValue(null);
-            }
-            if (type == typeof(Settings) || type.DeclaringType != null)
-            {
-                foreach (Type nested in type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic)) SnapshotStatics(nested);
-            }
-        }
-
-        public static void SetStatic(Type type, string field, object value)
-        {
-            type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
-        }
-
         public void Dispose()
         {
             foreach (SC controller in m_Controllers)
@@ -297,7 +277,7 @@ namespace DrariRen.DraveVo.Tests
             {
                 try { if (!p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch (Exception) { }
             }
-            foreach (var entry in m_Statics) entry.Key.SetValue(null, entry.Value);
+            m_Statics.Dispose();
             foreach (var key in m_Registry)
             {
                 using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key.Key))

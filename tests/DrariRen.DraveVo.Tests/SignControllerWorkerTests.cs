@@ -93,7 +93,7 @@ namespace DrariRen.DraveVo.Tests
             {
                 LogFile = f.Folders.Root + "xputilities.log";
                 Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", LogFile);
-                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
+                StaticState.Set(typeof(Utilities), "m_Utilities", null);
             }
 
             public string Log { get { return File.Exists(LogFile) ? File.ReadAllText(LogFile) : string.Empty; } }
@@ -203,7 +203,7 @@ namespace DrariRen.DraveVo.Tests
                 f.Serve("checkin.asp", "1");
                 f.Serve("uploadsysteminfo.asp", "1");
                 SC c = Registered(f);
-                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
+                StaticState.Set(typeof(Utilities), "m_Utilities", null);
                 PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency = 30;
 
                 // the health worker plans its first check-in MortalityCheckFrequency minutes ahead ...
@@ -297,7 +297,7 @@ namespace DrariRen.DraveVo.Tests
                     "<screencontrol type=\"simple\"><screencontrolplan on=\"" + on.ToString("HH:mm") + "\" duration=\"120\" days=\"127\" /></screencontrol></Application>");
                 SC c = Registered(f);
                 // the display through the device-utility plug-in and the MDC controller
-                SignControllerFixture.SetStatic(typeof(Utilities), "m_Utilities", null);
+                StaticState.Set(typeof(Utilities), "m_Utilities", null);
                 Settings.Machine.RebootTime = now.AddHours(-1);
                 Func<int> screenOn = () => mdc.Output.Count(line => line.Contains("screen on"));
 
