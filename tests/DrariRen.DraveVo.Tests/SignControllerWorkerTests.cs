@@ -122,6 +122,11 @@ namespace DrariRen.DraveVo.Tests
                 return line == null ? (DateTime?)null : DateTime.ParseExact(line.Substring(prefix.Length, 19), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
 
+            public void Clear()
+            {
+                m_Appender.Clear();
+            }
+
             public void Dispose()
             {
                 m_Logger.RemoveAppender(m_Appender);
@@ -133,6 +138,7 @@ namespace DrariRen.DraveVo.Tests
         private static DateTime DialIn(SC c, LogCapture log, string config, SignControllerFixture f)
         {
             f.Serve("getconfig.asp", config);
+            log.Clear(); // only this round's next dial-in time counts
             DateTime? next = null;
             Thread worker = Run(c, "UpdateWorker", "m_UpdateThread");
             Assert.True(SignControllerFixture.WaitFor(() => (next = log.Time("Next Dial In Time is ")) != null && Sleeping(worker), 30000));
