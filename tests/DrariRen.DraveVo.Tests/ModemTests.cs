@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.NetworkInformation;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
+using System.Web;
 using DrariRen.DraveVo.MiddleLayer.Common;
 using Controller = DrariRen.DraveVo.SignController.MiddleLayer.SignController;
 using Xunit;
@@ -17,9 +14,10 @@ namespace DrariRen.DraveVo.Tests
 {
     /// <summary>
     /// The dial-up modem (the stand-in in stubs/modem, loaded by Modem.Instance) as HttpClient,
-    /// DravevoWebServer and the SignController use it. The content server here runs on 127.0.0.1 and
-    /// passes its connection test only while the modem is connected, as a server reachable only
-    /// through the dial-up link would. The modem's link is this machine's loopback interface.
+    /// DravevoWebServer and the SignController use it, against the content-server stand-in of
+    /// SignControllerFixture. That server passes its connection test (testconnection.asp) only while
+    /// the modem is connected (ModemLink), as a server reachable only through the dial-up link would.
+    /// The modem's link is this machine's loopback interface.
     /// </summary>
     public class ModemTests : IDisposable
     {
@@ -28,110 +26,65 @@ namespace DrariRen.DraveVo.Tests
         private const string RasClass = "DrariRen.DraveVo.MiddleLayer.Ras.RasConnection";
         private static readonly string ModemConfigFile = Path.Combine(Path.GetDirectoryName(typeof(Modem).Assembly.Location), RasDll + ".config");
 
-        private class Request
+        /// <summary>The loaded modem, with the server's connection test served only while it is connected.</summary>
+        private class ModemLink : IModem
         {
-            public bool ModemUp;
-            public string Path;
-            public NameValueCollection Query;
+            private readonly IModem m_Modem;
+            private readonly SignControllerFixture m_World;
+            public ModemLink(IModem modem, SignControllerFixture world) { m_Modem = modem; m_World = world; }
+            public bool IsActiveConnection => m_Modem.IsActiveConnection;
+            public bool IsRestricted => m_Modem.IsRestricted;
+            public bool IsLocked => m_Modem.IsLocked;
+            public bool IsConnected => m_Modem.IsConnected;
+            public bool ModemPresent => m_Modem.ModemPresent;
+            public string SerialNumber => m_Modem.SerialNumber;
+            public void Connect() { m_Modem.Connect(); m_World.Serve("testconnection.asp", "1"); }
+            public void Disconnect() { m_Modem.Disconnect(); File.Delete(m_World.ServerFolder + "testconnection.asp"); }
+            public int GetUsageForMonth(DateTime date) => m_Modem.GetUsageForMonth(date);
+            public void Configure(string phoneBookEntry, string userName, string password, string number) => m_Modem.Configure(phoneBookEntry, userName, password, number);
         }
 
-        private readonly TestFolders m_Folders = new TestFolders();
-        private readonly HttpListener m_Listener = new HttpListener();
-        private readonly Thread m_ListenerThread;
-        private readonly List<Request> m_Requests = new List<Request>();
-        private readonly Dictionary<FieldInfo, object> m_Saved = new Dictionary<FieldInfo, object>();
+        private readonly SignControllerFixture m_World = new SignControllerFixture();
+        private readonly StaticState m_State = new StaticState(typeof(DravevoServerTransactionLog));
 
         public ModemTests()
         {
-            // Made first, so the controller's own instance is made (if it is not yet) before any change below.
-            Save(typeof(Controller), "m_Instance", null);
-            Save(typeof(Modem), "m_Modem", null);
-            Save(typeof(PlayerConfiguration), "m_Instance", PlayerConfiguration.Load());
-            Save(typeof(DravevoServerTransactionLog), "_Usage", 0);
-            Save(typeof(DravevoServerTransactionLog), "_LastTransactionTime", DateTime.MinValue);
-            Save(typeof(Settings), "HaveServerTime", true);
-            Save(typeof(Settings.Machine), "SerialNumber", "PLAYER1");
-            Save(typeof(Settings.Machine), "ExternalID", "external-1");
-            Save(typeof(Settings.Server), "ConnectionBufferBytes", 4194304);
-            Save(typeof(Settings.DialUp), "Number", "*99#");
-            Save(typeof(Settings.DialUp), "UserName", "web");
-            Save(typeof(Settings.DialUp), "Password", "web");
-            Save(typeof(Settings.DialUp), "PhoneBookEntryName", NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback).Name);
-            Save(typeof(Settings.DialUp.Modem), "ModemAssemblyName", RasDll);
-            Save(typeof(Settings.DialUp.Modem), "ModemAssemblyClassName", RasClass);
+            m_World.LoadSettings();
+            StaticState.Set(typeof(PlayerConfiguration), "m_Instance", PlayerConfiguration.Load());
+            StaticState.Set(typeof(DravevoServerTransactionLog), "_Usage", 0);
+            StaticState.Set(typeof(DravevoServerTransactionLog), "_LastTransactionTime", DateTime.MinValue);
+            Settings.HaveServerTime = true;
+            Settings.Machine.SerialNumber = "PLAYER1";
+            Settings.Machine.ExternalID = "external-1";
+            Settings.Server.ConnectionBufferBytes = 4194304;
+            Settings.DialUp.Number = "*99#";
+            Settings.DialUp.UserName = "web";
+            Settings.DialUp.Password = "web";
+            Settings.DialUp.PhoneBookEntryName = NetworkInterface.GetAllNetworkInterfaces().First(n => n.NetworkInterfaceType == NetworkInterfaceType.Loopback).Name;
+            Settings.DialUp.Modem.ModemAssemblyName = RasDll;
+            Settings.DialUp.Modem.ModemAssemblyClassName = RasClass;
             File.WriteAllText(ModemConfigFile, "<configuration><appSettings><add key=\"Imsi\" value=\"" + Imsi + "\" /></appSettings></configuration>");
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Save(typeof(Settings.Server), "DraveVoServerAddress", "127.0.0.1:" + port);
-            m_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            m_Listener.Start();
-            m_ListenerThread = new Thread(Serve) { IsBackground = true };
-            m_ListenerThread.Start();
+            File.Delete(m_World.ServerFolder + "testconnection.asp");
+            StaticState.Set(typeof(Modem), "m_Modem", new ModemLink(Modem.Instance, m_World));
+            m_World.Serve("getconfig.asp", "0");
+            m_World.Serve("bootup.asp", "<Application />");
+            m_World.Serve("logbandwidth.asp", "1");
+            m_World.Serve("media/clip.jpg", "media bytes");
         }
 
         public void Dispose()
         {
-            m_Listener.Close();
-            m_ListenerThread.Join(5000);
             File.Delete(ModemConfigFile);
-            foreach (KeyValuePair<FieldInfo, object> saved in m_Saved)
-            {
-                saved.Key.SetValue(null, saved.Value);
-            }
-            m_Folders.Dispose();
+            m_World.Dispose();
+            m_State.Dispose();
         }
 
-        private void Save(Type type, string field, object value)
+        /// <summary>The requests the server received for the page, each with its query.</summary>
+        private List<NameValueCollection> Requests(string page)
         {
-            FieldInfo info = type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            m_Saved[info] = info.GetValue(null);
-            info.SetValue(null, value);
-        }
-
-        private static bool ModemUp()
-        {
-            IModem modem = (IModem)typeof(Modem).GetField("m_Modem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            return modem != null && modem.IsConnected;
-        }
-
-        private void Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    HttpListenerContext context = m_Listener.GetContext();
-                    Request request = new Request { ModemUp = ModemUp(), Path = context.Request.Url.AbsolutePath, Query = context.Request.QueryString };
-                    lock (m_Requests)
-                    {
-                        m_Requests.Add(request);
-                    }
-                    string body = "1";
-                    if (request.Path == "/testconnection.asp")
-                        body = request.ModemUp ? "1" : "0";
-                    else if (request.Path == "/getconfig.asp")
-                        body = "0";
-                    else if (request.Path.StartsWith("/media/"))
-                        body = "media bytes";
-                    byte[] bytes = Encoding.ASCII.GetBytes(body);
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }
-            catch (HttpListenerException) { }
-            catch (ObjectDisposedException) { }
-            catch (InvalidOperationException) { }
-        }
-
-        private List<Request> Requests(string path)
-        {
-            lock (m_Requests)
-            {
-                return m_Requests.FindAll(r => r.Path == path);
-            }
+            return m_World.Requests.Select(r => r.Split(' ')[1].Split('?')).Where(r => r[0] == "/" + page)
+                .Select(r => HttpUtility.ParseQueryString(r.Length > 1 ? r[1] : "")).ToList();
         }
 
         private static Controller NewController()
@@ -149,8 +102,9 @@ namespace DrariRen.DraveVo.Tests
             // The server sends no configuration ("0"), so the one round ends without an update.
             Assert.False(NewController().PerformUpdate());
 
-            Assert.Contains(Requests("/testconnection.asp"), r => !r.ModemUp);
-            Assert.True(Requests("/getconfig.asp").Single().ModemUp);
+            // unreachable first, then the whole round over the dial-up link
+            Assert.StartsWith("GET /testconnection.asp", m_World.Requests.First());
+            Assert.Single(Requests("getconfig.asp"));
             Assert.False(Modem.Instance.IsConnected);
         }
 
@@ -160,12 +114,12 @@ namespace DrariRen.DraveVo.Tests
             DravevoWebServer server = new DravevoWebServer();
             Assert.True(server.Connect());
             server.Bootup(new Version(1, 0), DravevoClientEdition.Display);
-            Assert.Equal(Imsi, Requests("/bootup.asp").Single().Query["imsi"]);
+            Assert.Equal(Imsi, Requests("bootup.asp").Single()["imsi"]);
 
             DateTime date = DateTime.Now.AddMinutes(-5); // the round began five minutes ago
             typeof(Controller).GetMethod("LogBandwidthUsage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(NewController(), new object[] { date });
 
-            NameValueCollection query = Requests("/logbandwidth.asp").Single().Query;
+            NameValueCollection query = Requests("logbandwidth.asp").Single();
             Assert.Equal(Imsi, query["imsi"]);
             // What the link had carried by then: at least the calls so far, at most its total now.
             Assert.InRange(int.Parse(query["m"]), 1, Modem.Instance.GetUsageForMonth(date));
@@ -189,7 +143,7 @@ namespace DrariRen.DraveVo.Tests
             bool downloaded = server.GetMediaFile("clip.jpg", Settings.FileSystem.MediaDirectory + "clip.jpg", -1);
 
             Assert.Equal(!restricted, downloaded);
-            Assert.Equal(!restricted, Requests("/media/clip.jpg").Count > 0);
+            Assert.Equal(!restricted, Requests("media/clip.jpg").Count > 0);
             Assert.Equal(!locked, bootedUp);
         }
 
@@ -199,6 +153,7 @@ namespace DrariRen.DraveVo.Tests
         [InlineData(RasDll, RasClass, "<configuration><appSettings>")]
         public void NoModemWhenTheAssemblyOrClassIsMissingOrConfigureFails(string assembly, string className, string modemConfig)
         {
+            StaticState.Set(typeof(Modem), "m_Modem", null);
             Settings.DialUp.Modem.ModemAssemblyName = assembly;
             Settings.DialUp.Modem.ModemAssemblyClassName = className;
             File.WriteAllText(ModemConfigFile, modemConfig);

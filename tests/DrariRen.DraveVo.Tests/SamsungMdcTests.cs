@@ -66,7 +66,7 @@ namespace DrariRen.DraveVo.Tests
             try
             {
                 // remoting registered: the form's Load has run
-                WaitFor(() => Listening() != null, 60, "remoting port 8085 not listening");
+                Assert.True(SignControllerFixture.WaitFor(() => Listening() != null, 60000), "remoting port 8085 not listening");
             }
             catch
             {
@@ -82,16 +82,6 @@ namespace DrariRen.DraveVo.Tests
         public Process Process { get { return m_Process; } }
 
         public MdcWrapper Wrapper { get { return (MdcWrapper)Activator.GetObject(typeof(MdcWrapper), Url); } }
-
-        public static void WaitFor(Func<bool> condition, int seconds, string what)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < end, what);
-                Thread.Sleep(100);
-            }
-        }
 
         /// <summary>The local address the remoting port listens on (/proc/net/tcp), or null.</summary>
         public static string Listening()
@@ -145,7 +135,7 @@ namespace DrariRen.DraveVo.Tests
             m_Process.WaitForExit();
             if (m_Channel != null)
                 ChannelServices.UnregisterChannel(m_Channel);
-            WaitFor(() => Listening() == null, 10, "remoting port 8085 still open");
+            Assert.True(SignControllerFixture.WaitFor(() => Listening() == null, 10000), "remoting port 8085 still open");
             Folders.Dispose();
         }
 
@@ -212,7 +202,7 @@ namespace DrariRen.DraveVo.Tests
             // created by the first call, the MdcWrapper asks the display for its source and volume;
             // the display's answers are handled before any job runs
             MdcWrapper display = Program.Wrapper;
-            MdcProgram.WaitFor(() => display.CurrentVolume == 10, 10, "volume report not stored");
+            Assert.True(SignControllerFixture.WaitFor(() => display.CurrentVolume == 10, 10000), "volume report not stored");
             Thread.Sleep(1000);
         }
 
@@ -294,7 +284,7 @@ namespace DrariRen.DraveVo.Tests
             Assert.EndsWith("volume 0", output[report + 1]);
 
             m_Display.SetSource(Source.MagicNet);
-            MdcProgram.WaitFor(() => m_Display.CurrentSource == MDCSource.MagicNet, 5, "source report not stored");
+            Assert.True(SignControllerFixture.WaitFor(() => m_Display.CurrentSource == MDCSource.MagicNet, 5000), "source report not stored");
         }
     }
 }

@@ -22,9 +22,7 @@ namespace DrariRen.DraveVo.Tests
         // a plan on all day every day: the queue starts with On now, an Off follows
         private const string Plan = "<screencontrolplan on=\"00:00\" duration=\"1440\" days=\"127\"/>";
 
-        private static readonly string[] Folders = { "_MediaDirectory", "_TempDirectory", "_ConfigDirectory", "_LogDirectory" };
-        private readonly object[] m_SavedFolders = Array.ConvertAll(Folders, f => Field(typeof(Settings.FileSystem), f).GetValue(null));
-        private readonly object m_SavedConfiguration = Field(typeof(PlayerConfiguration), "m_Instance").GetValue(null);
+        private readonly StaticState m_State = new StaticState(typeof(Settings), typeof(PlayerConfiguration));
         private readonly TestFolders m_Folders = new TestFolders();
         private readonly List<Process> m_Processes = new List<Process>();
 
@@ -33,7 +31,7 @@ namespace DrariRen.DraveVo.Tests
         {
             string port = m_Folders.Root + "display";
             StringBuilder display = Start("socat", "-u pty,raw,echo=0,link=" + port + " STDOUT");
-            WaitFor(() => File.Exists(port), "the pseudo-terminal " + port);
+            Assert.True(SignControllerFixture.WaitFor(() => File.Exists(port), 15000), "timed out waiting for the pseudo-terminal " + port);
             ScreenControlConfig config = Load("rs232",
                 "<serialinterface sendcarriagereturn=\"yes\"><on>PWR ON</on><off>PWR OFF</off><sync>SYNC</sync>" +
                 "<port><name>" + port + "</name><baudrate>9600</baudrate><databits>8</databits><parity>none</parity><stopbits>1</stopbits></port></serialinterface>");
@@ -41,7 +39,7 @@ namespace DrariRen.DraveVo.Tests
 
             FireOnAndOff(config);
 
-            WaitFor(() => Text(display).Contains("PWR OFF\r"), "On and Off on the serial port");
+            Assert.True(SignControllerFixture.WaitFor(() => Text(display).Contains("PWR OFF\r"), 15000), "timed out waiting for On and Off on the serial port");
             Assert.Equal("PWR ON\rPWR OFF\r", Text(display));
         }
 
@@ -55,7 +53,7 @@ namespace DrariRen.DraveVo.Tests
             FireOnAndOff(config);
 
             string[] receivers = { "L1R01", "L1R02:1", "L1R02:2" };
-            WaitFor(() => Text(matrix).Contains("receiver L1R02:2: video off, audio off"), "Off on the matrix");
+            Assert.True(SignControllerFixture.WaitFor(() => Text(matrix).Contains("receiver L1R02:2: video off, audio off"), 15000), "timed out waiting for Off on the matrix");
             string log = Text(matrix);
             foreach (string receiver in receivers)
             {
@@ -85,7 +83,7 @@ namespace DrariRen.DraveVo.Tests
         {
             m_Folders.Write("Config/" + Settings.PlayerConfigurationFileName,
                 "<Application><screencontrol type=\"" + type + "\">" + transport + Plan + "</screencontrol></Application>");
-            Field(typeof(PlayerConfiguration), "m_Instance").SetValue(null, null);
+            StaticState.Set(typeof(PlayerConfiguration), "m_Instance", null);
             return PlayerConfiguration.Instance.ScreenControlConfig;
         }
 
@@ -120,7 +118,7 @@ namespace DrariRen.DraveVo.Tests
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             }
             StringBuilder output = Start("python3", Path.Combine(root, "stubs/dsvision/dsv3ksrv.py") + " L1R01=cDevTypeRemoteS L1R02=cDevTypeRemoteDualL");
-            WaitFor(() => Text(output).Contains("listening"), "the DSVision stand-in");
+            Assert.True(SignControllerFixture.WaitFor(() => Text(output).Contains("listening"), 15000), "timed out waiting for the DSVision stand-in");
             return output;
         }
 
@@ -146,16 +144,6 @@ namespace DrariRen.DraveVo.Tests
             lock (output) return output.ToString();
         }
 
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(15);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
-                Thread.Sleep(50);
-            }
-        }
-
         private static string TypeOf(ScreenControlConfig config)
         {
             return typeof(ScreenControlConfig).GetProperty("Type", Private).GetValue(config).ToString();
@@ -172,12 +160,8 @@ namespace DrariRen.DraveVo.Tests
             {
                 try { process.Kill(); process.WaitForExit(5000); } catch (InvalidOperationException) { }
             }
-            Field(typeof(PlayerConfiguration), "m_Instance").SetValue(null, m_SavedConfiguration);
             m_Folders.Dispose();
-            for (int i = 0; i < Folders.Length; i++)
-            {
-                Field(typeof(Settings.FileSystem), Folders[i]).SetValue(null, m_SavedFolders[i]);
-            }
+            m_State.Dispose();
         }
     }
 }

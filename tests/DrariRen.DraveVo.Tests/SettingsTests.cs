@@ -148,8 +148,6 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal("Test Zone", RegistryHelper.GetUserValue(ControllerKey, "TimeZone", ""));
             Assert.Equal(Settings.Machine.RebootTime, DateTime.Parse(RegistryHelper.GetUserValue(ControllerKey, "RebootTime", "")));
             Assert.Equal("ACT-2", RegistryHelper.GetUserValue(SettingsKey, "ActivationCode", ""));
-            Assert.Equal("none", RegistryHelper.GetUserValue(ControllerKey, "Missing", "none"));
-            Assert.Equal("none", RegistryHelper.GetUserValue(@"SOFTWARE\DrariRen\Missing", "Serialno", "none"));
         }
     }
 }

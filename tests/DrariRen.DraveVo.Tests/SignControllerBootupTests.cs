@@ -13,24 +13,11 @@ namespace DrariRen.DraveVo.Tests
     /// </summary>
     public class SignControllerBootupTests
     {
-        private static string Crc(string text)
-        {
-            var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-            crc.Update(Encoding.UTF8.GetBytes(text));
-            return crc.Value.ToString("X8");
-        }
-
         private static string Xml(string path)
         {
             var doc = new System.Xml.XmlDocument();
             doc.Load(path);
             return doc.OuterXml;
-        }
-
-        private static string MediaFile(string path, int type, string crc, string localName = null)
-        {
-            return "<MediaFile><Media><Path>" + path + "</Path>" + (localName == null ? "" : "<LocalFileName>" + localName + "</LocalFileName>") +
-                "<Type>" + type + "</Type><CRC>" + crc + "</CRC><Expiry></Expiry><Duration>10</Duration></Media></MediaFile>";
         }
 
         /// <summary>
@@ -46,15 +33,15 @@ namespace DrariRen.DraveVo.Tests
                 "<DialIn><DialRetries>1</DialRetries><DialRetryDelayMS>10</DialRetryDelayMS><SeperateSyndicatedContentUpdate>false</SeperateSyndicatedContentUpdate></DialIn>" +
                 "<ImpressionLoggingMode>1</ImpressionLoggingMode>" + bootupExtra + "</Application>");
             f.Serve("getscheduledlayoutbyid.asp?id=7", "<Layout Name=\"Main\" Start=\"\" End=\"\" Orientation=\"0\" ResolutionX=\"1920\" ResolutionY=\"1080\">" +
-                "<BackgroundImage><Name>bg.jpg</Name><CRC>" + Crc("background") + "</CRC></BackgroundImage><MediaWindows>" +
-                "<MediaWindow X=\"0\" Y=\"0\" Width=\"10\" Height=\"10\" Type=\"4\" Properties=\"Image:logo.png,ImageCRC:" + Crc("logo") +
-                    ",FontFileName:brand.ttf,FontFileNameCRC:" + Crc("font") + ",Font:Brand\" />" +
+                "<BackgroundImage><Name>bg.jpg</Name><CRC>" + SignControllerFixture.Crc("background") + "</CRC></BackgroundImage><MediaWindows>" +
+                "<MediaWindow X=\"0\" Y=\"0\" Width=\"10\" Height=\"10\" Type=\"4\" Properties=\"Image:logo.png,ImageCRC:" + SignControllerFixture.Crc("logo") +
+                    ",FontFileName:brand.ttf,FontFileNameCRC:" + SignControllerFixture.Crc("font") + ",Font:Brand\" />" +
                 "<MediaWindow X=\"0\" Y=\"10\" Width=\"10\" Height=\"10\" Type=\"7\" Properties=\"CodeBase:clock\" />" +
                 "<MediaWindow X=\"10\" Y=\"0\" Width=\"10\" Height=\"10\" Type=\"0\"><Default>loop.xml</Default></MediaWindow>" +
                 "</MediaWindows></Layout>");
-            f.Serve("media/loop.xml", "<PlayList>" + MediaFile("clip.mp4", 3, Crc("video")) + MediaFile(feedBase + "news.xml", 9, "0", "news.xml") +
-                "<DependantFile><DPath>deps/style.css</DPath><LocalFileName>style.css</LocalFileName><CRC>" + Crc("css") + "</CRC></DependantFile></PlayList>");
-            f.Serve("media/fallback.xml", "<PlayList>" + MediaFile("fallback.jpg", 1, Crc("fallback")) + "</PlayList>");
+            f.Serve("media/loop.xml", "<PlayList>" + LayoutAndMediaTests.MediaFile("clip.mp4", 3, "", "<CRC>" + SignControllerFixture.Crc("video") + "</CRC>") + LayoutAndMediaTests.MediaFile(feedBase + "news.xml", 9, "<LocalFileName>news.xml</LocalFileName>", "<CRC>0</CRC>") +
+                "<DependantFile><DPath>deps/style.css</DPath><LocalFileName>style.css</LocalFileName><CRC>" + SignControllerFixture.Crc("css") + "</CRC></DependantFile></PlayList>");
+            f.Serve("media/fallback.xml", "<PlayList>" + LayoutAndMediaTests.MediaFile("fallback.jpg", 1, "", "<CRC>" + SignControllerFixture.Crc("fallback") + "</CRC>") + "</PlayList>");
             f.Serve("feeds/news.xml", "<rss version=\"2.0\"><channel><title>News</title><item><title>One</title>" +
                 "<enclosure url=\"" + feedBase + "pic1.jpg\" length=\"7\" type=\"image/jpeg\" /></item></channel></rss>");
             f.Serve("feeds/pic1.jpg", "picture");
@@ -63,14 +50,6 @@ namespace DrariRen.DraveVo.Tests
                 f.Serve("media/" + media.Item1, media.Item2);
             foreach (string page in new[] { "deployed.asp", "layoutdeployed.asp", "logbandwidth.asp", "uploadsysteminfo.asp", "logimpression.asp" })
                 f.Serve(page, "1");
-        }
-
-        private static SignController.MiddleLayer.SignController Registered(SignControllerFixture f)
-        {
-            f.LoadSettings();
-            Settings.Machine.SerialNumber = "SN-42";
-            Settings.Machine.ExternalID = f.Device.HardwareId;
-            return f.Controller();
         }
 
         private static bool Bootup(SignController.MiddleLayer.SignController controller)
@@ -92,7 +71,7 @@ namespace DrariRen.DraveVo.Tests
                 f.Folders.Write("Media/Syndicated/news/dropped.jpg", "old item");
                 string oldLog = f.Folders.Write("Logs/SignController.log" + DateTime.Now.AddDays(-8).ToString("yyyyMMdd"), "old");
                 string recentLog = f.Folders.Write("Logs/SignController.log" + DateTime.Now.AddDays(-6).ToString("yyyyMMdd"), "recent");
-                var controller = Registered(f);
+                var controller = f.Registered();
 
                 Assert.True(Bootup(controller));
 
@@ -140,7 +119,7 @@ namespace DrariRen.DraveVo.Tests
                 ServeContent(f, "<Logging><UploadLogs>true</UploadLogs></Logging>");
                 f.Serve("getconfig.asp", File.ReadAllText(f.ServerFolder + "bootup.asp"));
                 f.Serve("logfileupload.asp", "1");
-                var controller = Registered(f);
+                var controller = f.Registered();
                 Assert.True(Bootup(controller));
 
                 for (int i = 0; i < 2; i++)
@@ -172,7 +151,7 @@ namespace DrariRen.DraveVo.Tests
                 probe.Start();
                 f.WriteConfig("127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port);
                 probe.Stop();
-                var controller = Registered(f);
+                var controller = f.Registered();
                 string status = string.Empty;
                 controller.PlayerStatus += e => status += e.Message + "\n";
 
@@ -196,7 +175,7 @@ namespace DrariRen.DraveVo.Tests
                 ServeContent(f);
                 if (replacement == null) File.Delete(f.ServerFolder + serverFile);
                 else f.Serve(serverFile, replacement);
-                var controller = Registered(f);
+                var controller = f.Registered();
 
                 Assert.False(Bootup(controller));
 
@@ -216,7 +195,7 @@ namespace DrariRen.DraveVo.Tests
             {
                 f.StopMediaPlayer();
                 ServeContent(f);
-                var controller = Registered(f);
+                var controller = f.Registered();
 
                 Assert.True(Bootup(controller));
 

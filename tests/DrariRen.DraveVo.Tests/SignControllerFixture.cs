@@ -147,6 +147,23 @@ namespace DrariRen.DraveVo.Tests
                 .OrderBy(f => int.Parse(Path.GetFileName(f).Split('-')[0])).Select(File.ReadAllBytes).ToArray();
         }
 
+        /// <summary>The CRC-32 (hex) the content server gives for a file holding the text.</summary>
+        public static string Crc(string text)
+        {
+            var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
+            crc.Update(Encoding.UTF8.GetBytes(text));
+            return crc.Value.ToString("X8");
+        }
+
+        /// <summary>The settings loaded and a registered player's serial number and external id; a fresh controller.</summary>
+        public SC Registered()
+        {
+            LoadSettings();
+            Settings.Machine.SerialNumber = "SN-42";
+            Settings.Machine.ExternalID = Device.HardwareId;
+            return Controller();
+        }
+
         public static bool WaitFor(Func<bool> condition, int timeoutMs)
         {
             Stopwatch watch = Stopwatch.StartNew();

@@ -24,14 +24,6 @@ namespace DrariRen.DraveVo.Tests
     /// </summary>
     public class SignControllerWorkerTests
     {
-        private static SC Registered(SignControllerFixture f)
-        {
-            f.LoadSettings();
-            Settings.Machine.SerialNumber = "SN-42";
-            Settings.Machine.ExternalID = f.Device.HardwareId;
-            return f.Controller();
-        }
-
         private static object Field(SC c, string name, object value = null)
         {
             FieldInfo field = typeof(SC).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
@@ -59,13 +51,6 @@ namespace DrariRen.DraveVo.Tests
             return (thread.ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0;
         }
 
-        private static string Crc(string text)
-        {
-            var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-            crc.Update(Encoding.UTF8.GetBytes(text));
-            return crc.Value.ToString("X8");
-        }
-
         private static string Layout(string name, string windows)
         {
             return "<Layout Name=\"" + name + "\" Start=\"\" End=\"\" Orientation=\"0\" ResolutionX=\"1920\" ResolutionY=\"1080\"><MediaWindows>" + windows + "</MediaWindows></Layout>";
@@ -75,7 +60,7 @@ namespace DrariRen.DraveVo.Tests
         private static string ServeMainLayout(SignControllerFixture f)
         {
             f.Serve("getscheduledlayoutbyid.asp?id=5", "<Layout Name=\"Main\" Start=\"\" End=\"\" Orientation=\"0\" ResolutionX=\"1920\" ResolutionY=\"1080\">" +
-                "<BackgroundImage><Name>bg.jpg</Name><CRC>" + Crc("background") + "</CRC></BackgroundImage><MediaWindows /></Layout>");
+                "<BackgroundImage><Name>bg.jpg</Name><CRC>" + SignControllerFixture.Crc("background") + "</CRC></BackgroundImage><MediaWindows /></Layout>");
             f.Serve("media/bg.jpg", "background");
             f.Serve("logbandwidth.asp", "1");
             return "<Schedule><DefaultLayout ID=\"5\" IsDeployed=\"1\">Main</DefaultLayout></Schedule>";
@@ -155,7 +140,7 @@ namespace DrariRen.DraveVo.Tests
             {
                 foreach (string page in new[] { "logimpression.asp", "logfileupload.asp", "logbandwidth.asp" }) f.Serve(page, "1");
                 f.Serve("getscheduledlayoutbyid.asp?id=8", Layout("Alarm", ""));
-                SC c = Registered(f);
+                SC c = f.Registered();
                 Field(c, "m_IsBootup", false);
                 Settings.HaveServerTime = false;
                 f.Folders.Write("Logs/player.log", "a log line");
@@ -208,7 +193,7 @@ namespace DrariRen.DraveVo.Tests
             {
                 f.Serve("checkin.asp", "1");
                 f.Serve("uploadsysteminfo.asp", "1");
-                SC c = Registered(f);
+                SC c = f.Registered();
                 StaticState.Set(typeof(Utilities), "m_Utilities", null);
                 PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency = 30;
 
@@ -251,7 +236,7 @@ namespace DrariRen.DraveVo.Tests
                 f.Serve("media/player-99.zip", data);
                 f.Serve("getconfig.asp", "<Application><Player><ApplicationVersion>99.0.0.0</ApplicationVersion><FileName>player-99.zip</FileName><CRC>" +
                     crc.Value.ToString("X8") + "</CRC></Player></Application>");
-                SC c = Registered(f);
+                SC c = f.Registered();
                 // a sign controller unpacks the update into its upgrade folder
                 Settings.Machine.Edition = DravevoClientEdition.SignController;
                 Assert.True((bool)SignControllerFixture.Call(c, "GetPlayerConfigurationFromServer", false));
@@ -275,7 +260,7 @@ namespace DrariRen.DraveVo.Tests
             using (var f = new SignControllerFixture())
             using (var plugIn = new PlugIn(f))
             {
-                SC c = Registered(f);
+                SC c = f.Registered();
                 DateTime now = DateTime.Now;
                 Settings.Machine.RebootTime = now.AddSeconds(2);
 
@@ -301,7 +286,7 @@ namespace DrariRen.DraveVo.Tests
                 f.Folders.Write("Config/config.xml", "<Application><DefaultSource>9</DefaultSource>" +
                     "<DialIn><DialRetries>1</DialRetries><DialRetryDelayMS>600000</DialRetryDelayMS></DialIn>" +
                     "<screencontrol type=\"simple\"><screencontrolplan on=\"" + on.ToString("HH:mm") + "\" duration=\"120\" days=\"127\" /></screencontrol></Application>");
-                SC c = Registered(f);
+                SC c = f.Registered();
                 // the display through the device-utility plug-in and the MDC controller
                 StaticState.Set(typeof(Utilities), "m_Utilities", null);
                 Settings.Machine.RebootTime = now.AddHours(-1);
@@ -331,7 +316,7 @@ namespace DrariRen.DraveVo.Tests
             using (var f = new SignControllerFixture())
             {
                 string schedule = ServeMainLayout(f);
-                SC c = Registered(f);
+                SC c = f.Registered();
                 f.Serve("getconfig.asp", "<Application>" + schedule + "</Application>");
                 Assert.True(c.PerformUpdate());
                 Assert.True(SignControllerFixture.WaitFor(() => f.Messages.Contains("RestartPlaylist"), 2000));
@@ -353,15 +338,14 @@ namespace DrariRen.DraveVo.Tests
                 string feeds = "http://127.0.0.1:" + f.ServerPort + "/feeds/";
                 f.Serve("getconfig.asp", "<Application><Schedule><DefaultLayout ID=\"6\" IsDeployed=\"1\">News</DefaultLayout></Schedule></Application>");
                 f.Serve("getscheduledlayoutbyid.asp?id=6", Layout("News", "<MediaWindow X=\"0\" Y=\"0\" Width=\"10\" Height=\"10\" Type=\"0\"><Default>news-list.xml</Default></MediaWindow>"));
-                f.Serve("media/news-list.xml", "<PlayList><MediaFile><Media><Path>" + feeds + "news.xml</Path><LocalFileName>news.xml</LocalFileName>" +
-                    "<Type>9</Type><CRC>0</CRC><Expiry></Expiry><Duration>10</Duration></Media></MediaFile></PlayList>");
+                f.Serve("media/news-list.xml", "<PlayList>" + LayoutAndMediaTests.MediaFile(feeds + "news.xml", 9, "<LocalFileName>news.xml</LocalFileName>", "<CRC>0</CRC>") + "</PlayList>");
                 Func<int, string> feed = n => "<rss version=\"2.0\"><channel><title>News</title><item><title>Item</title>" +
                     "<enclosure url=\"" + feeds + "pic" + n + ".jpg\" length=\"9\" type=\"image/jpeg\" /></item></channel></rss>";
                 f.Serve("feeds/news.xml", feed(1));
                 f.Serve("feeds/pic1.jpg", "picture 1");
                 f.Serve("feeds/pic2.jpg", "picture 2");
                 f.Serve("logbandwidth.asp", "1");
-                SC c = Registered(f);
+                SC c = f.Registered();
                 Assert.True(c.PerformUpdate());
                 Assert.Equal("picture 1", File.ReadAllText(f.Folders.Root + "Media/Syndicated/news/pic1.jpg"));
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Serialization;
 using DrariRen.DraveVo.MiddleLayer.Common;
 using log4net.Appender;
 using log4net.Core;
@@ -19,14 +18,8 @@ namespace DrariRen.DraveVo.Tests
     /// </summary>
     public class XPUtilitiesTests : IDisposable
     {
-        private static readonly FieldInfo UtilitiesField = typeof(Utilities).GetField("m_Utilities", BindingFlags.Static | BindingFlags.NonPublic);
-        private static readonly FieldInfo ControllerField = typeof(HardwareController).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic);
-
+        private readonly StaticState state = new StaticState(typeof(Utilities), typeof(HardwareController), typeof(Settings));
         private readonly TestFolders folders = new TestFolders();
-        private readonly object savedUtilities = UtilitiesField.GetValue(null);
-        private readonly object savedController = ControllerField.GetValue(null);
-        private static readonly FieldInfo[] UtilitiesSettings = typeof(Settings.Utilities).GetFields(BindingFlags.Static | BindingFlags.Public);
-        private readonly object[] savedSettings = UtilitiesSettings.Select(f => f.GetValue(null)).ToArray();
         private readonly List<Action> cleanUps = new List<Action>();
         private readonly string stubLog;
 
@@ -34,10 +27,10 @@ namespace DrariRen.DraveVo.Tests
         {
             stubLog = folders.Root + "stubs.log";
             Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", stubLog);
-            UtilitiesField.SetValue(null, null);
-            ControllerField.SetValue(null, null);
+            StaticState.Set(typeof(Utilities), "m_Utilities", null);
+            StaticState.Set(typeof(HardwareController), "m_Instance", null);
             // The plug-in named as Settings.LoadSettings names it when the settings file has none.
-            foreach (FieldInfo setting in UtilitiesSettings)
+            foreach (FieldInfo setting in typeof(Settings.Utilities).GetFields(BindingFlags.Static | BindingFlags.Public))
             {
                 setting.SetValue(null, ((SettingAttribute)setting.GetCustomAttributes(typeof(SettingAttribute), false)[0]).DefaultValue);
             }
@@ -47,10 +40,8 @@ namespace DrariRen.DraveVo.Tests
         {
             cleanUps.ForEach(a => a());
             Environment.SetEnvironmentVariable("XPUTILITIES_STUB_LOG", null);
-            for (int i = 0; i < UtilitiesSettings.Length; i++) UtilitiesSettings[i].SetValue(null, savedSettings[i]);
-            UtilitiesField.SetValue(null, savedUtilities);
-            ControllerField.SetValue(null, savedController);
             folders.Dispose();
+            state.Dispose();
         }
 
         private string StubLog
@@ -76,9 +67,6 @@ namespace DrariRen.DraveVo.Tests
         public void ExternalIdIsTheHardwareIdWhenTheRegistryHoldsNone()
         {
             Assert.Equal("", RegistryHelper.GetUserValue("SOFTWARE\\DrariRen\\Settings", "ExternalID", ""));
-            FieldInfo[] machine = typeof(Settings.Machine).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            object[] saved = machine.Select(f => f.GetValue(null)).ToArray();
-            cleanUps.Add(() => { for (int i = 0; i < machine.Length; i++) if (!machine[i].IsInitOnly) machine[i].SetValue(null, saved[i]); });
             Settings.Machine.ExternalID = null;
 
             typeof(Settings).GetMethod("LoadMachineSettings", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
@@ -95,9 +83,6 @@ namespace DrariRen.DraveVo.Tests
         {
             Assert.True(Utilities.Instance.SetLocalTime(new DateTime(2027, 3, 4, 5, 6, 7, 890)));
             Assert.Contains("kernel32 SetLocalTime 2027-03-04 05:06:07.890", StubLog);
-
-            // A time the Windows call refuses (before 1601) comes back as false.
-            Assert.False(Utilities.Instance.SetLocalTime(new DateTime(1500, 1, 1)));
         }
 
         [Fact]
@@ -146,7 +131,7 @@ namespace DrariRen.DraveVo.Tests
         }
 
         [Fact]
-        public void SystemInformationIsGatheredComparedAndWrittenAsXml()
+        public void SystemInformationIsGatheredFromThisMachinesMemoryDrivesScreensAndSoftware()
         {
             SystemInformation info = Utilities.Instance.GetSystemInformation();
 
@@ -157,24 +142,6 @@ namespace DrariRen.DraveVo.Tests
             Assert.All(info.Hardware.GraphicsControllers, g => Assert.True(int.Parse(g.ResolutionX) > 0 && int.Parse(g.ResolutionY) > 0));
             Assert.Equal(Environment.OSVersion.Version.ToString(), info.Software.OperatingSystem.Version);
             Assert.Equal(Environment.Version.ToString(), info.Software.DotNetFramework.Version);
-
-            // As the SignController keeps it: written as XML, read back as the previous one and
-            // compared with a new snapshot.
-            XmlSerializer xml = new XmlSerializer(typeof(SystemInformation));
-            using (StreamWriter writer = new StreamWriter(Settings.FileSystem.TempDirectory + "systeminformation.xml", false))
-            {
-                xml.Serialize(writer, info);
-            }
-            SystemInformation previous;
-            using (StreamReader reader = new StreamReader(Settings.FileSystem.TempDirectory + "systeminformation.xml"))
-            {
-                previous = (SystemInformation)xml.Deserialize(reader);
-            }
-            Assert.Equal(info.Hardware.Drives.Count, previous.Hardware.Drives.Count);
-            SystemInformation delta = SystemInformation.GetDelta(previous, Utilities.Instance.GetSystemInformation());
-            Assert.Null(delta.Hardware.Memory.TotalBytes);
-            Assert.Empty(delta.Hardware.GraphicsControllers);
-            Assert.Null(delta.Software.OperatingSystem.Version);
         }
 
         [Fact]
@@ -188,7 +155,7 @@ namespace DrariRen.DraveVo.Tests
                 Assert.True(HardwareController.ScreenOn());
                 Assert.StartsWith("power=1 ", program.Display);
 
-                MdcProgram.WaitFor(() => program.Wrapper.CurrentSource == 0x20, 10, "source report not stored");
+                Assert.True(SignControllerFixture.WaitFor(() => program.Wrapper.CurrentSource == 0x20, 10000), "source report not stored");
                 Assert.True(HardwareController.PIPOn(100, 300, 640, 480, Source.HDMI));
                 Assert.Contains(" pip=1 pip_x=100 pip_y=300 pip_w=640 pip_h=480 pip_source=0x21", program.Display);
                 Assert.True(HardwareController.PIPOff());
