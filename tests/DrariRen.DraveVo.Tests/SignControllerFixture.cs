@@ -148,10 +148,12 @@ namespace DrariRen.DraveVo.Tests
         }
 
         /// <summary>The CRC-32 (hex) the content server gives for a file holding the text.</summary>
-        public static string Crc(string text)
+        public static string Crc(string text) { return Crc(Encoding.UTF8.GetBytes(text)); }
+
+        public static string Crc(byte[] data)
         {
             var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-            crc.Update(Encoding.UTF8.GetBytes(text));
+            crc.Update(data);
             return crc.Value.ToString("X8");
         }
 

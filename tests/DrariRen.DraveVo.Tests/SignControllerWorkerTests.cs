@@ -231,11 +231,9 @@ namespace DrariRen.DraveVo.Tests
                     archive.Write(Encoding.ASCII.GetBytes("new player"), 0, 10);
                 }
                 byte[] data = zip.ToArray();
-                var crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-                crc.Update(data);
                 f.Serve("media/player-99.zip", data);
                 f.Serve("getconfig.asp", "<Application><Player><ApplicationVersion>99.0.0.0</ApplicationVersion><FileName>player-99.zip</FileName><CRC>" +
-                    crc.Value.ToString("X8") + "</CRC></Player></Application>");
+                    SignControllerFixture.Crc(data) + "</CRC></Player></Application>");
                 SC c = f.Registered();
                 // a sign controller unpacks the update into its upgrade folder
                 Settings.Machine.Edition = DravevoClientEdition.SignController;
