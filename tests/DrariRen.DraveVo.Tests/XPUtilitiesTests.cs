@@ -182,10 +182,14 @@ namespace DrariRen.DraveVo.Tests
         public void FacadeGivesUpAfterItsRetriesWhenTheMdcControllerIsNotRunning()
         {
             MemoryAppender log = Capture(typeof(HardwareController));
-            string thread = System.Threading.Thread.CurrentThread.Name ?? System.Threading.Thread.CurrentThread.ManagedThreadId.ToString();
+            // A thread of its own name: Mono names every pool thread alike, and workers of earlier tests may still log through the facade.
+            string thread = "FacadeGivesUp";
+            bool screenOn = true;
+            System.Threading.Thread call = new System.Threading.Thread(() => screenOn = HardwareController.ScreenOn()) { Name = thread };
+            call.Start();
+            call.Join();
 
-            Assert.False(HardwareController.ScreenOn());
-            // Only this call's attempts: workers of earlier tests may still log through the facade.
+            Assert.False(screenOn);
             Assert.Equal(10, log.GetEvents().Count(e => e.Level == Level.Error && e.ThreadName == thread));
         }
     }
