@@ -82,7 +82,8 @@ namespace DrariRen.DraveVo.Tests
         {
             StaticState.Set(typeof(Settings), "settingsXMLDoc", null);
             StaticState.Set(typeof(Settings.Machine), "_EditionLoaded", false);
-            Settings.Machine.SerialNumber = string.Empty;
+            Settings.Machine.SerialNumber = null;
+            Settings.Server.ConnectionBufferBytes = 0;
         }
 
         [Fact]
@@ -108,6 +109,7 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal("EXT-1", Settings.Machine.ExternalID);
             Assert.Equal("ACT-1", Settings.Machine.ActivationCode);
             Assert.Equal("login.displaycloud.example", Settings.Server.DraveVoServerAddress);
+            Assert.Equal(4 * 1024 * 1024, Settings.Server.ConnectionBufferBytes);
 
             Settings.Server.DraveVoServerAddress = "127.0.0.1:8080";
             Settings.DialUp.Modem.ModemAssemblyName = "DrariRen.DraveVo.Ras.dll";
@@ -127,6 +129,36 @@ namespace DrariRen.DraveVo.Tests
             Assert.True(Settings.UserSettingsLoaded);
             Assert.Equal("127.0.0.1:8080", Settings.Server.DraveVoServerAddress);
             Assert.Equal("SN-1", Settings.Machine.SerialNumber);
+
+            // a change is saved over the existing file
+            Settings.Server.DraveVoServerAddress = "127.0.0.1:9090";
+            Assert.True(Settings.SaveSettings());
+            saved.Load(m_AppData + "/Dravevo/SignController/SignController.config");
+            Assert.Equal("127.0.0.1:9090", saved.SelectSingleNode("Settings/Server/IPAddress").InnerText);
+        }
+
+        [Fact]
+        public void LiteEditionReadsTheDeviceConfig()
+        {
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + ControllerKey, "Edition", "3");
+            NewProcess();
+            m_Folders.Write("device.config", "<Device><SerialNo>SN-3</SerialNo><TimeZone>Test Zone</TimeZone><RebootTime>2030-03-05 02:30:00</RebootTime></Device>");
+            string directory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = m_Folders.Root;
+            try
+            {
+                // no install folder in the registry: device.config is found in the working directory
+                Settings.LoadSettings(typeof(Settings));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
+
+            Assert.Equal(DravevoClientEdition.Lite, Settings.Machine.Edition);
+            Assert.Equal("SN-3", Settings.Machine.SerialNumber);
+            Assert.Equal("Test Zone", Settings.Machine.TimeZone);
+            Assert.Equal(new DateTime(2030, 3, 5, 2, 30, 0), Settings.Machine.RebootTime);
         }
 
         [Fact]

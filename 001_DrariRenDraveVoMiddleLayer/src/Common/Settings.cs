@@ -92,10 +92,12 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         {
                             ret = DravevoClientEdition.Lite;
                         }
-                        // This assignment runs after the WinCE branch, so on WinCE the Lite value
-                        // is always replaced by the stored edition. A cast from an int never
-                        // throws, so an unknown number passes through as an undefined enum value.
-                        ret = (DravevoClientEdition)_Edition;
+                        else
+                        {
+                            // A cast from an int never throws, so an unknown number passes through
+                            // as an undefined enum value.
+                            ret = (DravevoClientEdition)_Edition;
+                        }
                     }
                     catch (Exception)
                     {
@@ -134,10 +136,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             public static string DraveVoServerAddress;
 
             /// <summary>
-            /// Four megabytes, given as 4 * 1024 * 1024 bytes. As a system setting it is never read
-            /// from the file, so the attribute default is its only source.
+            /// Four megabytes, given as 4 * 1024 * 1024 bytes. With no XPath it is never read from
+            /// the file, so the attribute default is its only source.
             /// </summary>
-            [Setting("4194304", "", IsSystemSetting = true)]
+            [Setting("4194304", "")]
             public static int ConnectionBufferBytes;
         }
 
@@ -516,11 +518,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             if (settingsXMLDoc == null)
                 LoadSettingsDataFile();
 
-            bool createNewSettingsFile = false;
             // Check if user has configuration file if not create new
             if (settingsXMLDoc == null)
             {
-                createNewSettingsFile = true;
                 // Building the skeleton requires m_SettingsType, so LoadSettings must have run
                 // first.
                 BuildSignControllerConfigFile(m_SettingsType);
@@ -537,11 +537,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             // folder is missing.
             CheckDirectory(Path.GetDirectoryName(m_SettingsConfigFilePath));
 
-            // Check if user has configuration file if not save new
-            if (createNewSettingsFile)
-            {
-                settingsXMLDoc.Save(m_SettingsConfigFilePath);
-            }
+            settingsXMLDoc.Save(m_SettingsConfigFilePath);
             return true;
         }
 
@@ -846,7 +842,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         configDoc.Load(FileSystem.InstallationDirectory + "device.config");
 
                         //Check if the serial number is set.
-                        if (Machine.SerialNumber == "")
+                        if (String.IsNullOrEmpty(Machine.SerialNumber))
                         {
                             XmlNode serialNumberNode = configDoc.SelectSingleNode("Device/SerialNo");
                             if (serialNumberNode != null && serialNumberNode.InnerText != "")
@@ -856,12 +852,12 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         }
 
                         XmlNode rebootTimeNode = configDoc.SelectSingleNode("Device/RebootTime");
-                        if (rebootTimeNode != null && rebootTimeNode.InnerText != "")
+                        DateTime rebootTime;
+                        // DateTime.TryParse uses the current culture. A value written under a
+                        // different culture does not parse, so a new time is generated and saved.
+                        if (rebootTimeNode != null && DateTime.TryParse(rebootTimeNode.InnerText, out rebootTime))
                         {
-                            // DateTime.Parse uses the current culture. A value written under a
-                            // different culture can throw, and the catch below then ends all
-                            // remaining Lite parsing.
-                            Machine.RebootTime = DateTime.Parse(rebootTimeNode.InnerText);
+                            Machine.RebootTime = rebootTime;
                         }
                         else
                         {
@@ -901,9 +897,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 try
                 {
                     String value = RegistryHelper.GetUserValue("SOFTWARE\\DrariRen\\Sign Controller", "RebootTime", "");
-                    if (!String.IsNullOrEmpty(value))
+                    DateTime rebootTime;
+                    if (DateTime.TryParse(value, out rebootTime))
                     {
-                        Machine.RebootTime = DateTime.Parse(value);
+                        Machine.RebootTime = rebootTime;
                     }
                     else
                     {
@@ -1005,6 +1002,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
                 catch (Exception ex)
                 {
+                    success = false;
                 }
 
                 try
@@ -1014,6 +1012,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
                 catch (Exception ex)
                 {
+                    success = false;
                 }
 
                 try
@@ -1022,16 +1021,18 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
                 catch (Exception ex)
                 {
+                    success = false;
                 }
 
                 try
                 {
                     // The registry stores DateTime.ToString() in the current culture, and
-                    // LoadMachineSettings parses it back with DateTime.Parse.
+                    // LoadMachineSettings parses it back with DateTime.TryParse.
                     Registry.SetValue("HKEY_CURRENT_USER\\SOFTWARE\\DrariRen\\Sign Controller", "RebootTime", Machine.RebootTime);
                 }
                 catch (Exception ex)
                 {
+                    success = false;
                 }
                 try
                 {
@@ -1039,6 +1040,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
                 catch (Exception ex)
                 {
+                    success = false;
                 }
             }
             return success;
@@ -1204,6 +1206,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                     }
                     catch
                     {
+                        // A file that does not parse counts as missing, so defaults are used and
+                        // the next save writes a new file.
+                        settingsXMLDoc = null;
                     }
                 }
             }
