@@ -73,6 +73,26 @@ namespace DrariRen.DraveVo.Tests
         }
 
         [Fact]
+        public void CachedImpressionsAreKeptWhileTheServiceFails()
+        {
+            Settings.Server.DraveVoServerAddress = "127.0.0.1:1"; // nothing listens there
+            DateTime shown = DateTime.Today.AddDays(-1).AddHours(9);
+            string cache = m_Folders.Write("Logs/Impression/Impressions20200101.xml", "<Impressions><Impression><Start>" + shown +
+                "</Start><End>" + shown.AddSeconds(15) + "</End><Asset>a.jpg</Asset></Impression></Impressions>");
+
+            // basic counts, then full records
+            foreach (string mode in new[] { "1", "2" })
+            {
+                m_Folders.Write("Config/config.xml", PlayerConfigurationTests.ConfigXml("Main", "<ImpressionLoggingMode>" + mode + "</ImpressionLoggingMode>"));
+                StaticState.Set(typeof(PlayerConfiguration), "m_Instance", PlayerConfiguration.Load());
+                File.SetLastWriteTime(cache, DateTime.Today.AddDays(-1));
+                ImpressionLogger.UploadCache();
+                Assert.True(File.Exists(cache));
+                Assert.Contains("a.jpg", File.ReadAllText(cache));
+            }
+        }
+
+        [Fact]
         public void ServerTransactionsAreLoggedAndCountedPerMonth()
         {
             DateTime now = DateTime.Now;
@@ -101,6 +121,8 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal(23, DravevoServerTransactionLog.GetUsageForMonth(new DateTime(2024, 3, 1)));
             Assert.False(File.Exists(m_Folders.Root + "Logs/Connection/SignControllerServerTransaction20240316.xml_backup"));
             Assert.Contains("11", File.ReadAllText(m_Folders.Root + "Logs/Connection/SignControllerServerTransaction20240316.xml"));
+            // the earlier month's figure leaves this month's total as it was
+            Assert.Equal(300, DravevoServerTransactionLog.GetUsageForMonth(now));
         }
     }
 }

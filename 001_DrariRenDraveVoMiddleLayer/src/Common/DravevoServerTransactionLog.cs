@@ -40,9 +40,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			lock (syncLock)
 			{
 
-				// Only the month number is compared, so the same month in a different year does
-				// not trigger a recount.
-				if (_LastTransactionTime.Month != time.Month)
+				// The month and year are compared, so the same month in a different year also
+				// triggers a recount.
+				if (_LastTransactionTime.Year != time.Year || _LastTransactionTime.Month != time.Month)
 				{
 					_Usage = GetUsageForMonth(time);
 				}
@@ -226,79 +226,92 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
         /// <summary>
         /// Recounts only when the cached total is zero or the month differs; otherwise returns the
-        /// cache.
+        /// cache. Only the cached month's recount replaces the cache.
         /// </summary>
         public static int GetUsageForMonth(DateTime month)
         {
-			if (_Usage == 0 || _LastTransactionTime.Month != month.Month)
-			{
-				int runningTotal = 0;
-
-				// Matches any prefix plus an eight-digit date in the month, e.g. month 2024-03
-				// gives "*ServerTransaction202403??.xml".
-				string[] transactionLogFileList = Directory.GetFileSystemEntries(
-					Settings.FileSystem.ConnectionLogDirectory,
-					string.Format("*ServerTransaction{0}??.xml", month.ToString("yyyyMM"))
-				);
-
-				foreach (string transactionLogFile in transactionLogFileList)
+            lock (syncLock)
+            {
+				bool cachedMonth = _LastTransactionTime.Year == month.Year && _LastTransactionTime.Month == month.Month;
+				if (_Usage == 0 || !cachedMonth)
 				{
-					int totalBeforeFile = runningTotal;
+					int runningTotal = 0;
 
-					try
-					{
-						FileInfo fileInfo = new FileInfo(transactionLogFile);
+					// Matches any prefix plus an eight-digit date in the month, e.g. month 2024-03
+					// gives "*ServerTransaction202403??.xml".
+					string[] transactionLogFileList = Directory.GetFileSystemEntries(
+						Settings.FileSystem.ConnectionLogDirectory,
+						string.Format("*ServerTransaction{0}??.xml", month.ToString("yyyyMM"))
+					);
 
-						using (XmlTextReader xmlReader = new XmlTextReader(fileInfo.OpenRead()))
-						{
-							while (xmlReader.Read())
-							{
-                                if (xmlReader.Name == "BytesRecieved" && xmlReader.NodeType != XmlNodeType.EndElement)
-								{
-									runningTotal += xmlReader.ReadElementContentAsInt();
-								}
-							}
-							xmlReader.Close();
-						}
-					}
-					catch (System.Exception exception)
+					foreach (string transactionLogFile in transactionLogFileList)
 					{
+						// A three-letter extension in the pattern also matches the "_backup" and "_temp" copies.
+						if (!Path.GetExtension(transactionLogFile).Equals(".xml", StringComparison.OrdinalIgnoreCase))
+							continue;
+
+						int totalBeforeFile = runningTotal;
+
 						try
 						{
-							//attempt a backup if it exists.
-							runningTotal = totalBeforeFile;
-							
-							FileInfo backupFile = new FileInfo(transactionLogFile + "_backup");
-							if (backupFile.Exists) {
+							FileInfo fileInfo = new FileInfo(transactionLogFile);
 
-			                	using (XmlTextReader xmlReader = new XmlTextReader(backupFile.OpenRead()))
+							using (XmlTextReader xmlReader = new XmlTextReader(fileInfo.OpenRead()))
+							{
+								while (xmlReader.Read())
 								{
-									while (xmlReader.Read())
+                                    if (xmlReader.Name == "BytesRecieved" && xmlReader.NodeType != XmlNodeType.EndElement)
 									{
-                                        if (xmlReader.Name == "BytesRecieved" && xmlReader.NodeType != XmlNodeType.EndElement)
-										{
-											runningTotal += xmlReader.ReadElementContentAsInt();
-										}
+										runningTotal += xmlReader.ReadElementContentAsInt();
 									}
-									xmlReader.Close();
 								}
-                                // A readable backup is restored over the broken file and then
-                                // deleted; a failing backup is ignored, so that day contributes
-                                // nothing.
-                                backupFile.CopyTo(transactionLogFile, true);
-                                backupFile.Delete();
+								xmlReader.Close();
 							}
 						}
-						catch (System.Exception exception2)
+						catch (System.Exception exception)
 						{
+							log.ErrorFormat("Exception whilst reading Transaction log file {0} - {1}.", transactionLogFile, exception.ToString());
+							try
+							{
+								//attempt a backup if it exists.
+								runningTotal = totalBeforeFile;
+							
+								FileInfo backupFile = new FileInfo(transactionLogFile + "_backup");
+								if (backupFile.Exists) {
+
+				                	using (XmlTextReader xmlReader = new XmlTextReader(backupFile.OpenRead()))
+									{
+										while (xmlReader.Read())
+										{
+                                            if (xmlReader.Name == "BytesRecieved" && xmlReader.NodeType != XmlNodeType.EndElement)
+											{
+												runningTotal += xmlReader.ReadElementContentAsInt();
+											}
+										}
+										xmlReader.Close();
+									}
+                                    // A readable backup is restored over the broken file and then
+                                    // deleted; a failing backup is logged, and that day contributes
+                                    // nothing.
+                                    backupFile.CopyTo(transactionLogFile, true);
+                                    backupFile.Delete();
+								}
+							}
+							catch (System.Exception exception2)
+							{
+								log.ErrorFormat("Exception whilst reading Transaction log backup of {0} - {1}.", transactionLogFile, exception2.ToString());
+							}
 						}
 					}
+
+					// Another month's figure is returned without replacing the cached month's total.
+					if (!cachedMonth)
+						return runningTotal;
+					_Usage = runningTotal;
 				}
 
-				_Usage = runningTotal;
-			}
-
-            return _Usage;
+                return _Usage;
+            }
         }
     }
 }

@@ -131,7 +131,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         }
 
         /// <summary>
-        /// Returns false on any exception, including a failed service construction.
+        /// Returns false on any exception, including a failed service construction, and logs it.
         /// </summary>
         private static bool LogOnlineBasic(string assetName, DateTime date, int numberOfImpressions)
         {
@@ -144,8 +144,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 dravevoWebServer = new DravevoWebServer();
                 status = dravevoWebServer.LogImpressionBasic(assetName, date, numberOfImpressions);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.ErrorFormat("Exception whilst logging basic impressions - {0}.", e.ToString());
             }
             finally
             {
@@ -337,7 +338,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                     if (file.LastWriteTime < today)
                     {
                         // The file is deleted only after a true result; UploadCachedImpressions
-                        // returns true even when single records fail to reach the service.
+                        // returns false, keeping the records that failed, when any fail to reach
+                        // the service.
                         bool status = UploadCachedImpressions(file, loggingMode);
                         if (status == true)
                         {
@@ -379,6 +381,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 doc.Load(file.FullName);
                 XmlNodeList impressions = doc.SelectNodes("Impressions/Impression");
                 Dictionary<string, int> basicDictionary = new Dictionary<string, int>();
+                // The records the service took; the others stay in the file.
+                List<XmlNode> sent = new List<XmlNode>();
                 // Basic counts are dated by the file's creation date, not by the times inside it.
                 DateTime creationDate = file.CreationTime.Date;
                 foreach (XmlNode node in impressions)
@@ -401,9 +405,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                             break;
                         case ImpressionLoggingMode.OfflineFull:
                         case ImpressionLoggingMode.OnlineFull:
-                            // Fallback is off so a failed upload is not written back into the
-                            // cache; that record is then lost when the file is deleted.
-                            LogOnlineFull(assetName, start, (int)duration, false);
+                            // Fallback is off so a failed upload is not written into today's
+                            // file; the record stays in this one instead.
+                            if (LogOnlineFull(assetName, start, (int)duration, false))
+                                sent.Add(node);
                             break;
                     }
                 }
@@ -411,10 +416,21 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 {
                     foreach (KeyValuePair<string, int> kvp in basicDictionary)
                     {
-                        LogOnlineBasic(kvp.Key, creationDate, kvp.Value);
+                        if (LogOnlineBasic(kvp.Key, creationDate, kvp.Value))
+                            foreach (XmlNode node in impressions)
+                                if (node.SelectSingleNode("Asset").InnerText == kvp.Key)
+                                    sent.Add(node);
                     }
                 }
-                status = true;
+                // Only a file whose records all went is deleted; else the sent ones are removed and
+                // the file saved, which dates it today, so the rest go with tomorrow's upload.
+                status = sent.Count == impressions.Count;
+                if (!status)
+                {
+                    foreach (XmlNode node in sent)
+                        node.ParentNode.RemoveChild(node);
+                    doc.Save(file.FullName);
+                }
             }
             catch (Exception e)
             {
