@@ -231,80 +231,86 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             File.Copy(impressionFile.FullName, backupPath);
 
             XmlTextReader xmlReader = new XmlTextReader(impressionFile.OpenRead());
-            // Stops the reader resolving external resources while reading the log.
-            xmlReader.XmlResolver = null;
-            XmlTextWriter xmlWriter = new XmlTextWriter(tempPath, xmlReader.Encoding);
-
-            String RootName = null;
-            Boolean NotDone = true;
-            while (NotDone)
+            XmlTextWriter xmlWriter = null;
+            try
             {
-                xmlReader.Read();
-                switch (xmlReader.NodeType)
+                // Stops the reader resolving external resources while reading the log.
+                xmlReader.XmlResolver = null;
+                xmlWriter = new XmlTextWriter(tempPath, xmlReader.Encoding);
+
+                String RootName = null;
+                Boolean NotDone = true;
+                while (NotDone)
                 {
-                    case XmlNodeType.Attribute:
-                        xmlWriter.WriteAttributeString(xmlReader.Prefix, xmlReader.LocalName,
-                                                        xmlReader.NamespaceURI, xmlReader.Value);
-                        break;
-                    case XmlNodeType.CDATA:
-                        xmlWriter.WriteCData(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Comment:
-                        xmlWriter.WriteComment(xmlReader.Value);
-                        break;
-                    case XmlNodeType.DocumentType:
-                        xmlWriter.WriteDocType(xmlReader.Name, null, null, null);
-                        break;
-                    case XmlNodeType.Element:
-                        xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
-                        if (xmlReader.IsEmptyElement)
-                            xmlWriter.WriteEndElement();
-                        // The first element read is the root; its end tag stops the copy so the
-                        // new Impression can go inside it.
-                        if (RootName == null)
-                            RootName = xmlReader.Name;
-                        break;
-                    case XmlNodeType.EndElement:
-                        // The root's end tag is not written here; line 368 closes it after the new
-                        // entry.
-                        if (RootName == xmlReader.Name)
-                            NotDone = false;
-                        else
-                            xmlWriter.WriteEndElement();
-                        break;
-                    case XmlNodeType.EntityReference:
-                        xmlWriter.WriteEntityRef(xmlReader.Name);
-                        break;
-                    case XmlNodeType.ProcessingInstruction:
-                        xmlWriter.WriteProcessingInstruction(xmlReader.Name, xmlReader.Value);
-                        break;
-                    case XmlNodeType.SignificantWhitespace:
-                        xmlWriter.WriteWhitespace(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Text:
-                        xmlWriter.WriteString(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Whitespace:
-                        xmlWriter.WriteWhitespace(xmlReader.Value);
-                        break;
+                    xmlReader.Read();
+                    switch (xmlReader.NodeType)
+                    {
+                        case XmlNodeType.Attribute:
+                            xmlWriter.WriteAttributeString(xmlReader.Prefix, xmlReader.LocalName,
+                                                            xmlReader.NamespaceURI, xmlReader.Value);
+                            break;
+                        case XmlNodeType.CDATA:
+                            xmlWriter.WriteCData(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Comment:
+                            xmlWriter.WriteComment(xmlReader.Value);
+                            break;
+                        case XmlNodeType.DocumentType:
+                            xmlWriter.WriteDocType(xmlReader.Name, null, null, null);
+                            break;
+                        case XmlNodeType.Element:
+                            xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
+                            if (xmlReader.IsEmptyElement)
+                                xmlWriter.WriteEndElement();
+                            // The first element read is the root; its end tag stops the copy so the
+                            // new Impression can go inside it.
+                            if (RootName == null)
+                                RootName = xmlReader.Name;
+                            break;
+                        case XmlNodeType.EndElement:
+                            // The root's end tag is not written here; line 368 closes it after the new
+                            // entry.
+                            if (RootName == xmlReader.Name)
+                                NotDone = false;
+                            else
+                                xmlWriter.WriteEndElement();
+                            break;
+                        case XmlNodeType.EntityReference:
+                            xmlWriter.WriteEntityRef(xmlReader.Name);
+                            break;
+                        case XmlNodeType.ProcessingInstruction:
+                            xmlWriter.WriteProcessingInstruction(xmlReader.Name, xmlReader.Value);
+                            break;
+                        case XmlNodeType.SignificantWhitespace:
+                            xmlWriter.WriteWhitespace(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Text:
+                            xmlWriter.WriteString(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Whitespace:
+                            xmlWriter.WriteWhitespace(xmlReader.Value);
+                            break;
+                    }
                 }
+
+                // Must match the layout written in LogOffline, since UploadCachedImpressions reads
+                // Start, End and Asset by name.
+                xmlWriter.WriteStartElement("Impression");
+                xmlWriter.WriteElementString("Start", start.ToString());
+                xmlWriter.WriteElementString("End", start.AddSeconds(duration).ToString());
+                xmlWriter.WriteElementString("Asset", assetName);
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndElement();
             }
-
-            // Must match the layout written in LogOffline, since UploadCachedImpressions reads
-            // Start, End and Asset by name.
-            xmlWriter.WriteStartElement("Impression");
-            xmlWriter.WriteElementString("Start", start.ToString());
-            xmlWriter.WriteElementString("End", start.AddSeconds(duration).ToString());
-            xmlWriter.WriteElementString("Asset", assetName);
-            xmlWriter.WriteEndElement();
-            xmlWriter.WriteEndElement();
-
-            if (xmlReader != null)
-                xmlReader.Close();
-            if (xmlWriter != null)
+            finally
             {
-                xmlWriter.Flush();
-                xmlWriter.Close();
+                if (xmlReader != null)
+                    xmlReader.Close();
+                if (xmlWriter != null)
+                {
+                    xmlWriter.Flush();
+                    xmlWriter.Close();
+                }
             }
             // The reader must be closed before this, or deleting the open file fails.
             impressionFile.Delete();
