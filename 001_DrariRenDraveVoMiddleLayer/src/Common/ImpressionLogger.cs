@@ -131,7 +131,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         }
 
         /// <summary>
-        /// Returns false on any exception, including a failed service construction.
+        /// Returns false on any exception, including a failed service construction, and logs it.
         /// </summary>
         private static bool LogOnlineBasic(string assetName, DateTime date, int numberOfImpressions)
         {
@@ -144,8 +144,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 dravevoWebServer = new DravevoWebServer();
                 status = dravevoWebServer.LogImpressionBasic(assetName, date, numberOfImpressions);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.ErrorFormat("Exception whilst logging basic impressions - {0}.", e.ToString());
             }
             finally
             {
@@ -230,80 +231,86 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             File.Copy(impressionFile.FullName, backupPath);
 
             XmlTextReader xmlReader = new XmlTextReader(impressionFile.OpenRead());
-            // Stops the reader resolving external resources while reading the log.
-            xmlReader.XmlResolver = null;
-            XmlTextWriter xmlWriter = new XmlTextWriter(tempPath, xmlReader.Encoding);
-
-            String RootName = null;
-            Boolean NotDone = true;
-            while (NotDone)
+            XmlTextWriter xmlWriter = null;
+            try
             {
-                xmlReader.Read();
-                switch (xmlReader.NodeType)
+                // Stops the reader resolving external resources while reading the log.
+                xmlReader.XmlResolver = null;
+                xmlWriter = new XmlTextWriter(tempPath, xmlReader.Encoding);
+
+                String RootName = null;
+                Boolean NotDone = true;
+                while (NotDone)
                 {
-                    case XmlNodeType.Attribute:
-                        xmlWriter.WriteAttributeString(xmlReader.Prefix, xmlReader.LocalName,
-                                                        xmlReader.NamespaceURI, xmlReader.Value);
-                        break;
-                    case XmlNodeType.CDATA:
-                        xmlWriter.WriteCData(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Comment:
-                        xmlWriter.WriteComment(xmlReader.Value);
-                        break;
-                    case XmlNodeType.DocumentType:
-                        xmlWriter.WriteDocType(xmlReader.Name, null, null, null);
-                        break;
-                    case XmlNodeType.Element:
-                        xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
-                        if (xmlReader.IsEmptyElement)
-                            xmlWriter.WriteEndElement();
-                        // The first element read is the root; its end tag stops the copy so the
-                        // new Impression can go inside it.
-                        if (RootName == null)
-                            RootName = xmlReader.Name;
-                        break;
-                    case XmlNodeType.EndElement:
-                        // The root's end tag is not written here; line 368 closes it after the new
-                        // entry.
-                        if (RootName == xmlReader.Name)
-                            NotDone = false;
-                        else
-                            xmlWriter.WriteEndElement();
-                        break;
-                    case XmlNodeType.EntityReference:
-                        xmlWriter.WriteEntityRef(xmlReader.Name);
-                        break;
-                    case XmlNodeType.ProcessingInstruction:
-                        xmlWriter.WriteProcessingInstruction(xmlReader.Name, xmlReader.Value);
-                        break;
-                    case XmlNodeType.SignificantWhitespace:
-                        xmlWriter.WriteWhitespace(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Text:
-                        xmlWriter.WriteString(xmlReader.Value);
-                        break;
-                    case XmlNodeType.Whitespace:
-                        xmlWriter.WriteWhitespace(xmlReader.Value);
-                        break;
+                    xmlReader.Read();
+                    switch (xmlReader.NodeType)
+                    {
+                        case XmlNodeType.Attribute:
+                            xmlWriter.WriteAttributeString(xmlReader.Prefix, xmlReader.LocalName,
+                                                            xmlReader.NamespaceURI, xmlReader.Value);
+                            break;
+                        case XmlNodeType.CDATA:
+                            xmlWriter.WriteCData(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Comment:
+                            xmlWriter.WriteComment(xmlReader.Value);
+                            break;
+                        case XmlNodeType.DocumentType:
+                            xmlWriter.WriteDocType(xmlReader.Name, null, null, null);
+                            break;
+                        case XmlNodeType.Element:
+                            xmlWriter.WriteStartElement(xmlReader.Prefix, xmlReader.LocalName, xmlReader.NamespaceURI);
+                            if (xmlReader.IsEmptyElement)
+                                xmlWriter.WriteEndElement();
+                            // The first element read is the root; its end tag stops the copy so the
+                            // new Impression can go inside it.
+                            if (RootName == null)
+                                RootName = xmlReader.Name;
+                            break;
+                        case XmlNodeType.EndElement:
+                            // The root's end tag is not written here; line 368 closes it after the new
+                            // entry.
+                            if (RootName == xmlReader.Name)
+                                NotDone = false;
+                            else
+                                xmlWriter.WriteEndElement();
+                            break;
+                        case XmlNodeType.EntityReference:
+                            xmlWriter.WriteEntityRef(xmlReader.Name);
+                            break;
+                        case XmlNodeType.ProcessingInstruction:
+                            xmlWriter.WriteProcessingInstruction(xmlReader.Name, xmlReader.Value);
+                            break;
+                        case XmlNodeType.SignificantWhitespace:
+                            xmlWriter.WriteWhitespace(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Text:
+                            xmlWriter.WriteString(xmlReader.Value);
+                            break;
+                        case XmlNodeType.Whitespace:
+                            xmlWriter.WriteWhitespace(xmlReader.Value);
+                            break;
+                    }
                 }
+
+                // Must match the layout written in LogOffline, since UploadCachedImpressions reads
+                // Start, End and Asset by name.
+                xmlWriter.WriteStartElement("Impression");
+                xmlWriter.WriteElementString("Start", start.ToString());
+                xmlWriter.WriteElementString("End", start.AddSeconds(duration).ToString());
+                xmlWriter.WriteElementString("Asset", assetName);
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndElement();
             }
-
-            // Must match the layout written in LogOffline, since UploadCachedImpressions reads
-            // Start, End and Asset by name.
-            xmlWriter.WriteStartElement("Impression");
-            xmlWriter.WriteElementString("Start", start.ToString());
-            xmlWriter.WriteElementString("End", start.AddSeconds(duration).ToString());
-            xmlWriter.WriteElementString("Asset", assetName);
-            xmlWriter.WriteEndElement();
-            xmlWriter.WriteEndElement();
-
-            if (xmlReader != null)
-                xmlReader.Close();
-            if (xmlWriter != null)
+            finally
             {
-                xmlWriter.Flush();
-                xmlWriter.Close();
+                if (xmlReader != null)
+                    xmlReader.Close();
+                if (xmlWriter != null)
+                {
+                    xmlWriter.Flush();
+                    xmlWriter.Close();
+                }
             }
             // The reader must be closed before this, or deleting the open file fails.
             impressionFile.Delete();
@@ -337,7 +344,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                     if (file.LastWriteTime < today)
                     {
                         // The file is deleted only after a true result; UploadCachedImpressions
-                        // returns true even when single records fail to reach the service.
+                        // returns false, keeping the records that failed, when any fail to reach
+                        // the service.
                         bool status = UploadCachedImpressions(file, loggingMode);
                         if (status == true)
                         {
@@ -379,6 +387,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 doc.Load(file.FullName);
                 XmlNodeList impressions = doc.SelectNodes("Impressions/Impression");
                 Dictionary<string, int> basicDictionary = new Dictionary<string, int>();
+                // The records the service took; the others stay in the file.
+                List<XmlNode> sent = new List<XmlNode>();
                 // Basic counts are dated by the file's creation date, not by the times inside it.
                 DateTime creationDate = file.CreationTime.Date;
                 foreach (XmlNode node in impressions)
@@ -401,9 +411,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                             break;
                         case ImpressionLoggingMode.OfflineFull:
                         case ImpressionLoggingMode.OnlineFull:
-                            // Fallback is off so a failed upload is not written back into the
-                            // cache; that record is then lost when the file is deleted.
-                            LogOnlineFull(assetName, start, (int)duration, false);
+                            // Fallback is off so a failed upload is not written into today's
+                            // file; the record stays in this one instead.
+                            if (LogOnlineFull(assetName, start, (int)duration, false))
+                                sent.Add(node);
                             break;
                     }
                 }
@@ -411,10 +422,21 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 {
                     foreach (KeyValuePair<string, int> kvp in basicDictionary)
                     {
-                        LogOnlineBasic(kvp.Key, creationDate, kvp.Value);
+                        if (LogOnlineBasic(kvp.Key, creationDate, kvp.Value))
+                            foreach (XmlNode node in impressions)
+                                if (node.SelectSingleNode("Asset").InnerText == kvp.Key)
+                                    sent.Add(node);
                     }
                 }
-                status = true;
+                // Only a file whose records all went is deleted; else the sent ones are removed and
+                // the file saved, which dates it today, so the rest go with tomorrow's upload.
+                status = sent.Count == impressions.Count;
+                if (!status)
+                {
+                    foreach (XmlNode node in sent)
+                        node.ParentNode.RemoveChild(node);
+                    doc.Save(file.FullName);
+                }
             }
             catch (Exception e)
             {
