@@ -130,6 +130,10 @@ namespace DrariRen.DraveVo.Tests
             Assert.True(Asset(MediaFile("a.jpg", 1, string.Format(recurrence, todayAndTomorrow))).CurrentlyValid);
             Assert.False(Asset(MediaFile("a.jpg", 1, string.Format(recurrence, 127 & ~todayAndTomorrow))).CurrentlyValid);
             Assert.True(Asset(MediaFile("a.jpg", 1, "<Recurrence Start=\"late\" End=\"00:00\" Days=\"0\"/>")).CurrentlyValid);
+            // a window crossing midnight is in its evening part now, so today's day decides
+            const string overnight = "<Recurrence Start=\"00:00:00.0000001\" End=\"00:00:00\" Days=\"{0}\"/>";
+            Assert.True(Asset(MediaFile("a.jpg", 1, string.Format(overnight, DayBit(today.DayOfWeek)))).CurrentlyValid);
+            Assert.False(Asset(MediaFile("a.jpg", 1, string.Format(overnight, 127 & ~DayBit(today.DayOfWeek)))).CurrentlyValid);
 
             // remote and non-file assets
             Assert.False(Asset(MediaFile("http://127.0.0.1/page", 8, "", "")).IsPhysicalFile);

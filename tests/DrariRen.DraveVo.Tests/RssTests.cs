@@ -70,6 +70,27 @@ namespace DrariRen.DraveVo.Tests
             Assert.Null(RssChannel.Load("missing.rss"));
             m_Folders.Write("Media/bad.rss", "<rss><item/></rss>");
             Assert.Null(RssChannel.Load("bad.rss"));
+
+            // the media namespace declared under another prefix
+            m_Folders.Write("Media/other.rss", Feed.Replace("media:", "m:").Replace("xmlns:media", "xmlns:m"));
+            Assert.Equal("http://127.0.0.1/v/clip.mp4", Assert.Single(RssChannel.Load("other.rss").Items[1].MediaRssItems).Url);
+        }
+
+        [Fact]
+        public void NextItemCarriesOnAfterTheFeedShrinksBehindIt()
+        {
+            const string head = "<rss xmlns:media=\"http://search.yahoo.com/mrss/\"><channel>";
+            const string item = "<item><title>{0}</title><media:content url=\"http://127.0.0.1/{0}.jpg\"/></item>";
+            const string stale = "<item><title>Old</title><enclosure url=\"http://127.0.0.1/old.jpg\"/></item>";
+            m_Folders.Write("Media/news.rss", head + string.Format(item, "A") + string.Format(item, "B") + stale + "</channel></rss>");
+            RssChannel channel = RssChannel.Load("news.rss");
+            Assert.Equal("A", channel.GetNextItem().Title);
+            Assert.Equal("B", channel.GetNextItem().Title);
+
+            m_Folders.Write("Media/news.rss", head + stale + "</channel></rss>");
+            Assert.Null(channel.GetNextItem());
+            m_Folders.Write("Media/news.rss", head + string.Format(item, "C") + "</channel></rss>");
+            Assert.Equal("C", channel.GetNextItem().Title);
         }
 
         [Fact]

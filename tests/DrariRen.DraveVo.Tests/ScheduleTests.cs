@@ -22,5 +22,17 @@ namespace DrariRen.DraveVo.Tests
             Assert.Equal(start.AddMilliseconds(-1), schedule.ScheduledItems[0].EndTime);
             Assert.Equal("Morning", ((ConfiguredLayout)schedule.ScheduledItems[1]).Name);
         }
+
+        [Fact]
+        public void PlayListsCompareEitherWayRoundWhenOneWindowHoldsTheOther()
+        {
+            DateTime day = new DateTime(2030, 3, 5);
+            ScheduledPlayList outer = new ScheduledPlayList(1, day.AddHours(9), day.AddHours(12), day.AddDays(-1), "outer.xml");
+            ScheduledPlayList inner = new ScheduledPlayList(2, day.AddHours(10), day.AddHours(11), day.AddDays(-2), "inner.xml");
+
+            // the later deployment comes first, whichever is passed first
+            Assert.Equal(-1, ScheduledPlayList.CompareByStartDateAndDuration(outer, inner));
+            Assert.Equal(1, ScheduledPlayList.CompareByStartDateAndDuration(inner, outer));
+        }
     }
 }

@@ -660,11 +660,14 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             TimeSpan endTime = m_Properties.EndTime.Value.TimeOfDay;
 
             // A start later than the end means the window crosses midnight. For example, 22:00 to
-            // 06:00 rejects 10:00. After midnight the day check is made with the extra flag, which
-            // the CheckDay overload handles.
+            // 06:00 rejects 10:00. Before midnight today must be selected; after midnight the day
+            // check is made with the extra flag, which the CheckDay overload handles.
             if (startTime > endTime)
             {
               if (currentTime > endTime && currentTime < startTime)
+                return false;
+
+              if (currentTime >= startTime && !m_Properties.DaySelection.CheckDay(now.DayOfWeek))
                 return false;
 
               if (currentTime < endTime && !m_Properties.DaySelection.CheckDay(now.DayOfWeek, true))

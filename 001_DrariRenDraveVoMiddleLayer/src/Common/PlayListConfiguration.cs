@@ -248,9 +248,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			if (xStartDate < yStartDate) return -1;
 			if (xStartDate > yStartDate) return 1;
 
-			// The overlap test only checks whether y's ends fall inside x, so y fully containing x
-			// is not treated as overlap.
+			// The windows overlap when either one starts inside the other.
 			if (((y.StartTime >= x.StartTime) && (y.StartTime <= x.EndTime)) ||
+				((x.StartTime >= y.StartTime) && (x.StartTime <= y.EndTime)) ||
 				((y.EndTime >= x.StartTime) && (y.EndTime <= x.EndTime)) ||
 				((x.StartTime == y.StartTime) && (x.EndTime == y.EndTime)))
 			{

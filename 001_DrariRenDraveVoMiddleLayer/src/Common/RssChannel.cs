@@ -427,7 +427,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 // Reaching the end reloads the channel from disk, so edits to the file are picked
                 // up once per pass.
-                if (_CurrentItem == Items.Count)
+                if (_CurrentItem >= Items.Count)
                 {
                     _CurrentItem = 0;
 
@@ -460,12 +460,12 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
 						if (retval == null) {
 							// The reload replaces the item list, so indices below _CurrentItem
-							// refer to the freshly loaded items.
+							// refer to the freshly loaded items, which may now be fewer.
 							XmlDocument doc = new XmlDocument();
 							doc.XmlResolver = null;
 							doc.Load(Path.Combine(Settings.FileSystem.MediaDirectory, m_Name));
 							Configure(doc);
-							for (int index = 0; index < _CurrentItem; index++)
+							for (int index = 0; index < _CurrentItem && index < Items.Count; index++)
 							{
 								if (Items[index].HasValidMediaContent)
 								{

@@ -157,10 +157,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             if (!string.IsNullOrEmpty(preferredPrefix))
             {
                 XmlNamespaceManager mediaManager = new XmlNamespaceManager(xmlNode.OwnerDocument.NameTable);
-                mediaManager.AddNamespace(preferredPrefix, actualNamespace);
+                mediaManager.AddNamespace("media", actualNamespace);
 
-                // The path uses "media:" literally, so it only matches when the declared prefix is
-                // media.
+                // The paths use "media:" whatever prefix the feed declares.
                 XmlNodeList mediaNodes = xmlNode.SelectNodes("media:content", mediaManager);
                 if (mediaNodes.Count == 0)
                 {
