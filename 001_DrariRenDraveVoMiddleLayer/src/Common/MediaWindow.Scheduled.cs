@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using log4net;
 
 namespace DrariRen.DraveVo.MiddleLayer.Common
 {
@@ -11,6 +12,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
     {
         private List<ScheduledPlayList> m_PlayLists;
         private ScheduledPlayList m_DefaultPlayList;
+        private static readonly ILog log = LogManager.GetLogger(typeof(ScheduledMediaWindow));
 
         protected ScheduledMediaWindow() { }
         public ScheduledMediaWindow(XmlNode xmlNode, ScheduledLayout parent) : base(xmlNode,parent) 
@@ -35,7 +37,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             if (scheduledPlayListsNode != null && scheduledPlayListsNode.ChildNodes.Count > 0)
             {
                 ScheduledPlayList scheduledPlaylist;
-                // A playlist entry that fails to parse is skipped without logging.
+                // A playlist entry that fails to parse is logged and skipped.
                 foreach (XmlNode scheduledPlaylistNode in scheduledPlayListsNode.ChildNodes)
                 {
                     try
@@ -43,7 +45,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         scheduledPlaylist = new ScheduledPlayList(scheduledPlaylistNode);
                         m_PlayLists.Add(scheduledPlaylist);
                     }
-                    catch (Exception) { }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat("Could not read scheduled playlist from media window xml: {0}", ex.ToString());
+                    }
                 }
             }
         }

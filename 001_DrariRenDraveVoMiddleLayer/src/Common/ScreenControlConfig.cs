@@ -122,15 +122,16 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 XmlNode ifNode = node.SelectSingleNode("serialinterface");
                 try
                 {
-                    // If construction throws, _SerialInterface keeps its earlier value, which is
-                    // null on first configuration, so the type drops to Simple below.
+                    // If construction throws, _SerialInterface is cleared, so the type drops to
+                    // Simple below.
                     _SerialInterface = new SerialInterface(ifNode);
                 }
-                catch (Exception)
-                {}
+                catch (Exception e)
+                {
+                    _SerialInterface = null;
+                    log.ErrorFormat("RS232 control was specified but the serial interface could not be initialised - {0}.", e.ToString());
+                }
 
-                // The fallback relies on _SerialInterface being null; on a second Configure call a
-                // previous instance would stop it.
                 if (_SerialInterface == null)
                 {
                     _Type = ScreenControlType.Simple;
@@ -194,9 +195,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
             DateTime plainStart = endTime;
             DateTime fullStart = DateTime.MinValue;
-            // MaxValue means no earlier period has been seen, so the leading Off below cannot fire
+            // MinValue means no earlier period has been seen, so the leading Off below also fires
             // before the first plan.
-            DateTime fullEnd = DateTime.MaxValue;
+            DateTime fullEnd = DateTime.MinValue;
 
             while (plainStart < startTime)
             {

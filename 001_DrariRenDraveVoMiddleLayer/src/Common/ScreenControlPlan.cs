@@ -52,7 +52,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
             }
 
-            // Without a days attribute _daysOfWeek stays null and IsScheduledForDate throws.
+            // Without a days attribute _daysOfWeek stays null and the plan is scheduled for no day.
             XmlAttribute daysAttribute = node.Attributes["days"];
             if (daysAttribute != null && !string.IsNullOrEmpty(daysAttribute.InnerText))
             {
@@ -99,7 +99,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         /// <returns>A boolean indicating whether a schedule exists for the provided item</returns>
         public bool IsScheduledForDate(DateTime dateTimeToCheck)
         {
-            return _daysOfWeek.Get((int)dateTimeToCheck.DayOfWeek);
+            return _daysOfWeek != null && _daysOfWeek.Get((int)dateTimeToCheck.DayOfWeek);
         }
         #endregion
 
