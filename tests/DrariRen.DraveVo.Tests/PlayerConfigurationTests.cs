@@ -97,6 +97,13 @@ namespace DrariRen.DraveVo.Tests
             XmlDocument wrongRoot = new XmlDocument();
             wrongRoot.LoadXml(ConfigXml("Main").Replace("Application>", "Config>"));
             Assert.Throws<Exception>(() => config.Update(wrongRoot));
+
+            // a rejected download leaves the valid document as the one a later save writes
+            m_Folders.Write("Config/config.xml", ConfigXml("Main"));
+            config = PlayerConfiguration.Load();
+            Assert.Throws<Exception>(() => config.Update(noDefault));
+            Assert.True(config.Save());
+            Assert.Equal("Main", PlayerConfiguration.Load().DefaultLayout.Name);
         }
 
         [Fact]

@@ -368,9 +368,6 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             // The flag is reset first, so it reflects only the document passed in this call.
             m_ScheduleUpdated = false;
             log.Info(string.Format("Configuring player with xml - {0}.", doc.ToString()));
-            // The document is kept before it is validated, so even a rejected document becomes the
-            // one that Save writes.
-            m_OriginalXMLDoc = doc;
             //get the document element
             XmlElement appElement = doc.DocumentElement;
             //check it is the correct type
@@ -417,6 +414,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             ConfigureScreenControl(appElement);
 
             ConfigureSync(appElement);
+            // The document is kept only once it is accepted, so a rejected document never becomes
+            // the one that Save writes.
+            m_OriginalXMLDoc = doc;
             return true;
         }
 
@@ -956,7 +956,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 string msg = "Default Layout node could not be found";
                 log.Error(msg);
                 // A Schedule node without a DefaultLayout aborts the whole Configure call. The
-                // steps after ConfigureContent do not run, and the document has already replaced
+                // steps after ConfigureContent do not run, and the document does not replace
                 // m_OriginalXMLDoc.
                 throw new Exception(msg);
             }
