@@ -404,6 +404,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
         public string GetActivationCode()
         {
+            HttpWebResponse response = null;
             try
             {
                 HttpWebRequest request = m_DravevoHttpClient.CreateCustomRequest("player.sl/registerplayer");
@@ -423,11 +424,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 xmlWriter.Close();
 
                
-                HttpWebResponse response = m_DravevoHttpClient.GetResponse(request);
+                response = m_DravevoHttpClient.GetResponse(request);
                 Stream strm = response.GetResponseStream();
                 StreamReader sr = new StreamReader(strm);
                 string xmlString = sr.ReadToEnd();
-                response.Close();
 
                 XmlDocument xmlResponse = null;
                 try
@@ -451,6 +451,11 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                if (response != null)
+                    response.Close();
             }
             // Returns the stored code whenever the request or parsing fails, so the caller gets
             // the last saved value, possibly empty.
