@@ -460,7 +460,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         }
         catch (System.Exception ex)
         {
-          log.Error(string.Format("Exception whilst Getting String data from the server. URL:{0}, Error:{1}", request.RequestUri.OriginalString, ex.Message));
+          log.Error(string.Format("Exception whilst Getting String data from the server. URL:{0}, Error:{1}", request == null ? url : request.RequestUri.OriginalString, ex.Message));
           result = string.Empty;
           success = false;
         }
@@ -681,6 +681,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
           int streamLength = 0;
 
           bool isOkToContinue = true;
+          dataRecieved = 0;
           localFile = System.IO.File.Create(Settings.FileSystem.TempDirectory + localLeaf, streamBuffer.Length);
           do
           {
@@ -700,7 +701,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         }
         catch (System.Exception ex)
         {
-          log.Error(string.Format("Exception whilst downloading a file. URL:{0}, Error:{1}", request.RequestUri.OriginalString, ex.Message));
+          log.Error(string.Format("Exception whilst downloading a file. URL:{0}, Error:{1}", request == null ? remoteFilename : request.RequestUri.OriginalString, ex.Message));
           success = false;
         }
         finally
@@ -862,6 +863,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         if(success == true)
         {
           // Step Two - Write File To Server
+          HttpWebResponse response = null;
           try
           {
             log.Info(String.Format("Uploading file to server."));
@@ -901,12 +903,11 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             postDataStream.Close();
 
             // Process the Response
-            HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+            response = request.GetResponse() as HttpWebResponse;
             Stream stream = response.GetResponseStream();
             System.IO.Stream responseStream = response.GetResponseStream();
             StreamReader responseReader = new StreamReader(responseStream);
             string responseContents = responseReader.ReadToEnd();
-            response.Close();
 
             success = (responseContents == "1" ? true : false);
 
@@ -917,6 +918,12 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
           catch (System.Exception ex)
           {
             log.Error(string.Format("Exception whilst uploading {0} - {1}.", localFileName, ex.Message));
+            success = false;
+          }
+          finally
+          {
+            if (response != null)
+              response.Close();
           }
         }
 
