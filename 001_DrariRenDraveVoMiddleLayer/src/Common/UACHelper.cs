@@ -68,6 +68,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             if (!createWindow)
             {
                 startInfo.CreateNoWindow = true;
+                // CreateNoWindow is ignored with shell execute; the window style is what hides it.
+                startInfo.WindowStyle = ProcessWindowStyle.Hidden;
             }
             // A Win32Exception, such as a cancelled elevation prompt, is swallowed, so the caller
             // cannot tell the program did not run.
@@ -75,6 +77,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 Process p = System.Diagnostics.Process.Start(startInfo);
                 p.WaitForExit();
+                p.Close();
             }
             catch (Win32Exception Ex)
             {
