@@ -51,7 +51,8 @@ namespace SamsungMdcInterface
         /// <param name="e">Event arguments</param>
         private static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
-            System.Windows.Forms.MessageBox.Show("Exception: " + e.ToString());
+            log.Error("Unhandled exception", e.Exception);
+            System.Windows.Forms.MessageBox.Show("Exception: " + e.Exception.ToString());
         }
 
         /// <summary>
@@ -69,6 +70,10 @@ namespace SamsungMdcInterface
                     break;
                 case "error":
                     logLevel = Level.Error;
+                    break;
+                case "warn":
+                case "warning":
+                    logLevel = Level.Warn;
                     break;
                 case "fatal":
                     logLevel = Level.Fatal;
