@@ -128,7 +128,7 @@ namespace SamsungMdcInterface
                 sendBuffer.Add((byte)1);
                 sendBuffer.Add((byte)0);
 
-                this.SendCommand(sendBuffer);
+                returnValue = this.SendCommand(sendBuffer) == 0;
             }
             catch (Exception exception)
             {
@@ -157,7 +157,7 @@ namespace SamsungMdcInterface
             log.DebugFormat("PIP On: {0}, {1}, {2}, {3}, {4}", x, y, width, height, source.ToString());
             this.PIPOff();
 
-            bool returnValue = true;
+            bool returnValue = this.m_CurrentSource == MDCSource.MagicNet;
 
             if (this.m_CurrentSource == MDCSource.MagicNet)
             {
@@ -182,7 +182,7 @@ namespace SamsungMdcInterface
                     sendBuffer.Add((byte)0);
                     sendBuffer.Add((byte)0x01);
 
-                    this.SendCommand(sendBuffer);
+                    returnValue = this.SendCommand(sendBuffer) == 0;
                 }
                 catch (Exception exception)
                 {
@@ -219,7 +219,7 @@ namespace SamsungMdcInterface
                 sendBuffer.Add((byte)1);
                 sendBuffer.Add((byte)0);
 
-                this.SendCommand(sendBuffer);
+                returnValue = this.SendCommand(sendBuffer) == 0;
             }
             catch (Exception exception)
             {
@@ -249,7 +249,7 @@ namespace SamsungMdcInterface
                 sendBuffer.Add((byte)1);
                 sendBuffer.Add((byte)1);
 
-                this.SendCommand(sendBuffer);
+                returnValue = this.SendCommand(sendBuffer) == 0;
             }
             catch (Exception exception)
             {
@@ -283,12 +283,14 @@ namespace SamsungMdcInterface
                 this.SetVolume(0);
 
                 // Need to wait for the display to reply with it's current source what
-                // should happen from a hardware call but isn't for some reason.
-                while (this.m_CurrentSource == SOURCE_UNKNOWN)
+                // should happen from a hardware call but isn't for some reason; give up after 20 queries.
+                int queries = 0;
+                while (this.m_CurrentSource == SOURCE_UNKNOWN && queries++ < 20)
                 {
                     this.GetCurrentSource();
                     Thread.Sleep(50);
                 }
+                returnValue = this.m_CurrentSource != SOURCE_UNKNOWN;
 
                 // Only attempt to change the source when it's needed
                 if (this.m_CurrentSource != SOURCE_UNKNOWN && this.m_CurrentSource != this.GetMDCSource(source))
@@ -298,7 +300,7 @@ namespace SamsungMdcInterface
                     sendBuffer.Add((byte)1);
                     sendBuffer.Add(this.GetMDCSource(source));
 
-                    this.SendCommand(sendBuffer);
+                    returnValue = this.SendCommand(sendBuffer) == 0;
                     this.GetCurrentSource();
                 }
             }
@@ -339,7 +341,7 @@ namespace SamsungMdcInterface
                 sendBuffer.Add((byte)1);
                 sendBuffer.Add(Convert.ToByte(volume));
 
-                this.SendCommand(sendBuffer);
+                returnValue = this.SendCommand(sendBuffer) == 0;
             }
             catch (Exception exception)
             {

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
+using System.Threading.Tasks;
 using DrariRen.DraveVo.MiddleLayer.Common;
 using SamsungMdcInterface;
 using Xunit;
@@ -190,6 +193,38 @@ namespace DrariRen.DraveVo.Tests
                 if (holder != null && !holder.HasExited) holder.Kill();
             }
         }
+
+        [Fact]
+        public void SetSource_DisplayNeverReportsASource_GivesUpAndFails()
+        {
+            using (MdcProgram program = new MdcProgram("power=1 source=0x0 volume=10 pip=0"))
+            {
+                Task<bool> call = Task.Run(() => program.Wrapper.SetSource(Source.PC));
+                Assert.True(call.Wait(30000), "SetSource still waiting for the display's source");
+                Assert.False(call.Result);
+            }
+        }
+
+        [Fact]
+        public void AnErrorOnTheForm_IsLoggedWithItsMessage()
+        {
+            // another program holds the remoting port: the form's Load fails
+            TcpListener other = new TcpListener(IPAddress.Loopback, 8085);
+            using (MdcProgram program = new MdcProgram("power=1 source=0x14 volume=10 pip=0", port => other.Start()))
+            {
+                try
+                {
+                    string log = program.Folders.Root + "Logs/MdcController.log";
+                    Assert.True(SignControllerFixture.WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("SocketException"), 30000),
+                        File.Exists(log) ? File.ReadAllText(log) : "no log");
+                }
+                finally
+                {
+                    program.Process.Kill();
+                    other.Stop();
+                }
+            }
+        }
     }
 
     /// <summary>One controller for the jobs below; the display is on PC at volume 10 when it starts.</summary>
@@ -236,7 +271,7 @@ namespace DrariRen.DraveVo.Tests
         public void PipOn_OnlyOnMagicNet_SendsPositionAndSizeAsHighAndLowBytes_PipOff()
         {
             m_Display.SetSource(Source.PC);
-            Assert.True(m_Display.PIPOn(100, 300, 640, 480, Source.HDMI));
+            Assert.False(m_Display.PIPOn(100, 300, 640, 480, Source.HDMI));
             Assert.Contains(" pip=0 ", m_Program.Display);
 
             m_Display.SetSource(Source.MagicNet);
