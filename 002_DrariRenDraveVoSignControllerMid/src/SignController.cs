@@ -324,8 +324,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 // we are now registered so start back at the top of the stack
                 PerformRegisteredStartup();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                OnThreadException(e);
             }
         }
 
