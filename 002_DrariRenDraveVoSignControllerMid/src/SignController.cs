@@ -943,7 +943,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 if (!feedsSyncedThisRun.Contains(theWindow.DefaultMediaAsset.Name))
                                 {
                                     feedDownloaded &= DownloadRssFeed(theWindow.DefaultMediaAsset);
-                                    if (updateResult == true)
+                                    if (feedDownloaded == true)
                                     {
                                         feedsSyncedThisRun.Add(theWindow.DefaultMediaAsset.Name);
                                     }
@@ -2196,7 +2196,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                     //sleep until the next dial in
                     log.Info(String.Format("Mortality Thread is sleeping for {0} milliseconds.", ((int)ts.TotalMilliseconds).ToString()));
-                    Thread.Sleep((int)ts.TotalMilliseconds);
+                    Thread.Sleep((int)Math.Max(0, ts.TotalMilliseconds));
 
                     // Determine if the update is already occuring
                     // Try and perform a mortality checkin
@@ -2229,7 +2229,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                         m_IsConnectionLocked = false;
                     }
 
-                    nextCheckin = nextCheckin.AddMinutes(PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency);
+                    nextCheckin = nextCheckin.AddMinutes(Math.Max(1, PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency));
                 }
 
             }
