@@ -42,6 +42,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
         private bool m_HasUpdated;
         private bool m_IsConnectionLocked;
+        private readonly object m_ConnectionLockSync = new object();
 
         private ScheduledCommand m_CurrentCommand;
         private bool m_MediaPlayerRestarted;
@@ -1248,6 +1249,21 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             return m_DravevoServer.Disconnect();
         }
 
+        private bool TryLockConnection()
+        {
+            // the check and the take are one step, so two threads cannot both take the connection
+            lock (m_ConnectionLockSync)
+            {
+                if (m_IsConnectionLocked)
+                {
+                    return false;
+                }
+
+                m_IsConnectionLocked = true;
+                return true;
+            }
+        }
+
         private bool PerformUpdate(bool isBootup)
         {
             int maxAttempts = PlayerConfiguration.Instance != null ? PlayerConfiguration.Instance.DialIn.DialInRetries : 12;
@@ -1259,10 +1275,8 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             {
                 log.Debug("Attempting update");
 
-                if (m_IsConnectionLocked == false)
+                if (TryLockConnection())
                 {
-                    m_IsConnectionLocked = true;
-
                     // Get a copy of the current SyncConfig setting so it can be compared later
                     SyncConfig oldSyncConfig = PlayerConfiguration.Instance.SyncConfig;
 
@@ -2202,9 +2216,8 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     // Try and perform a mortality checkin
                     // May not even need to keep the interface alive for this as it is effectively a connectionless tcp packet
                     // though useful to confirm that a player is still alive
-                    if (m_IsConnectionLocked == false)
+                    if (TryLockConnection())
                     {
-                        m_IsConnectionLocked = true;
                         Connect();
                         try
                         {
@@ -2251,9 +2264,8 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 while (true)
                 {
                     //Time to send System Configuration
-                    if (!m_IsConnectionLocked)
+                    if (TryLockConnection())
                     {
-                        m_IsConnectionLocked = true;
                         Connect();
                         SendSystemConfiguration();
                         Disconnect();
@@ -2300,14 +2312,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         log.Debug("Reboot Enabled....rebooting the device.");
 
-                        // wait until any pending updates are complete before performing the reboot
-                        while (m_IsConnectionLocked)
+                        // wait until any pending updates are complete before performing the reboot,
+                        // then shut out any other updates from occuring
+                        while (!TryLockConnection())
                         {
                             Thread.Sleep(30000);
                         }
 
-                        // shut out any other updates from occuring
-                        m_IsConnectionLocked = true;
                         rebootFlag = true;
 
                         // reboot the device
