@@ -433,7 +433,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
             bool defaultPlayListUpdated = false;
 
-            _SyndicatedContentToUpdate.Clear();
+            lock (_SyndicatedContentToUpdate)
+            {
+                _SyndicatedContentToUpdate.Clear();
+            }
             feedsSyncedThisRun.Clear();
 
             log.Debug("Processing new player Player Configuration.");
@@ -936,9 +939,12 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 bool feedDownloaded = true;
 
                                 // Add an entry to the syndicated content list in case we are performing seperate updates
-                                if (! _SyndicatedContentToUpdate.ContainsKey(theWindow.DefaultMediaAsset.Name))
+                                lock (_SyndicatedContentToUpdate)
                                 {
-                                    _SyndicatedContentToUpdate.Add(theWindow.DefaultMediaAsset.Name, theWindow.DefaultMediaAsset);
+                                    if (! _SyndicatedContentToUpdate.ContainsKey(theWindow.DefaultMediaAsset.Name))
+                                    {
+                                        _SyndicatedContentToUpdate.Add(theWindow.DefaultMediaAsset.Name, theWindow.DefaultMediaAsset);
+                                    }
                                 }
 
                                 if (!feedsSyncedThisRun.Contains(theWindow.DefaultMediaAsset.Name))
@@ -1907,9 +1913,12 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 {
                     if (playlistMediaAsset.Type == MediaType.RssFeed)
                     {
-                        if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
+                        lock (_SyndicatedContentToUpdate)
                         {
-                            _SyndicatedContentToUpdate.Add(playlistMediaAsset.Name, playlistMediaAsset);
+                            if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
+                            {
+                                _SyndicatedContentToUpdate.Add(playlistMediaAsset.Name, playlistMediaAsset);
+                            }
                         }
 
                         if (!feedsSyncedThisRun.Contains(playlistMediaAsset.Name))
@@ -2159,9 +2168,12 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         try
                         {
-                            foreach (MediaAsset feed in _SyndicatedContentToUpdate.Values)
+                            lock (_SyndicatedContentToUpdate)
                             {
-                                DownloadRssFeed(feed);
+                                foreach (MediaAsset feed in _SyndicatedContentToUpdate.Values)
+                                {
+                                    DownloadRssFeed(feed);
+                                }
                             }
                         }
                         catch (Exception e)
