@@ -42,6 +42,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
         private bool m_HasUpdated;
         private bool m_IsConnectionLocked;
+        private readonly object m_ConnectionLockSync = new object();
 
         private ScheduledCommand m_CurrentCommand;
         private bool m_MediaPlayerRestarted;
@@ -324,8 +325,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 // we are now registered so start back at the top of the stack
                 PerformRegisteredStartup();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                OnThreadException(e);
             }
         }
 
@@ -431,7 +433,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
             bool defaultPlayListUpdated = false;
 
-            _SyndicatedContentToUpdate.Clear();
+            lock (_SyndicatedContentToUpdate)
+            {
+                _SyndicatedContentToUpdate.Clear();
+            }
             feedsSyncedThisRun.Clear();
 
             log.Debug("Processing new player Player Configuration.");
@@ -934,15 +939,18 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 bool feedDownloaded = true;
 
                                 // Add an entry to the syndicated content list in case we are performing seperate updates
-                                if (! _SyndicatedContentToUpdate.ContainsKey(theWindow.DefaultMediaAsset.Name))
+                                lock (_SyndicatedContentToUpdate)
                                 {
-                                    _SyndicatedContentToUpdate.Add(theWindow.DefaultMediaAsset.Name, theWindow.DefaultMediaAsset);
+                                    if (! _SyndicatedContentToUpdate.ContainsKey(theWindow.DefaultMediaAsset.Name))
+                                    {
+                                        _SyndicatedContentToUpdate.Add(theWindow.DefaultMediaAsset.Name, theWindow.DefaultMediaAsset);
+                                    }
                                 }
 
                                 if (!feedsSyncedThisRun.Contains(theWindow.DefaultMediaAsset.Name))
                                 {
                                     feedDownloaded &= DownloadRssFeed(theWindow.DefaultMediaAsset);
-                                    if (updateResult == true)
+                                    if (feedDownloaded == true)
                                     {
                                         feedsSyncedThisRun.Add(theWindow.DefaultMediaAsset.Name);
                                     }
@@ -1247,6 +1255,21 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             return m_DravevoServer.Disconnect();
         }
 
+        private bool TryLockConnection()
+        {
+            // the check and the take are one step, so two threads cannot both take the connection
+            lock (m_ConnectionLockSync)
+            {
+                if (m_IsConnectionLocked)
+                {
+                    return false;
+                }
+
+                m_IsConnectionLocked = true;
+                return true;
+            }
+        }
+
         private bool PerformUpdate(bool isBootup)
         {
             int maxAttempts = PlayerConfiguration.Instance != null ? PlayerConfiguration.Instance.DialIn.DialInRetries : 12;
@@ -1258,10 +1281,8 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             {
                 log.Debug("Attempting update");
 
-                if (m_IsConnectionLocked == false)
+                if (TryLockConnection())
                 {
-                    m_IsConnectionLocked = true;
-
                     // Get a copy of the current SyncConfig setting so it can be compared later
                     SyncConfig oldSyncConfig = PlayerConfiguration.Instance.SyncConfig;
 
@@ -1892,9 +1913,12 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 {
                     if (playlistMediaAsset.Type == MediaType.RssFeed)
                     {
-                        if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
+                        lock (_SyndicatedContentToUpdate)
                         {
-                            _SyndicatedContentToUpdate.Add(playlistMediaAsset.Name, playlistMediaAsset);
+                            if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
+                            {
+                                _SyndicatedContentToUpdate.Add(playlistMediaAsset.Name, playlistMediaAsset);
+                            }
                         }
 
                         if (!feedsSyncedThisRun.Contains(playlistMediaAsset.Name))
@@ -2144,9 +2168,12 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         try
                         {
-                            foreach (MediaAsset feed in _SyndicatedContentToUpdate.Values)
+                            lock (_SyndicatedContentToUpdate)
                             {
-                                DownloadRssFeed(feed);
+                                foreach (MediaAsset feed in _SyndicatedContentToUpdate.Values)
+                                {
+                                    DownloadRssFeed(feed);
+                                }
                             }
                         }
                         catch (Exception e)
@@ -2195,15 +2222,14 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                     //sleep until the next dial in
                     log.Info(String.Format("Mortality Thread is sleeping for {0} milliseconds.", ((int)ts.TotalMilliseconds).ToString()));
-                    Thread.Sleep((int)ts.TotalMilliseconds);
+                    Thread.Sleep((int)Math.Max(0, ts.TotalMilliseconds));
 
                     // Determine if the update is already occuring
                     // Try and perform a mortality checkin
                     // May not even need to keep the interface alive for this as it is effectively a connectionless tcp packet
                     // though useful to confirm that a player is still alive
-                    if (m_IsConnectionLocked == false)
+                    if (TryLockConnection())
                     {
-                        m_IsConnectionLocked = true;
                         Connect();
                         try
                         {
@@ -2228,7 +2254,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                         m_IsConnectionLocked = false;
                     }
 
-                    nextCheckin = nextCheckin.AddMinutes(PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency);
+                    nextCheckin = nextCheckin.AddMinutes(Math.Max(1, PlayerConfiguration.Instance.DialIn.MortalityDialInFrequency));
                 }
 
             }
@@ -2250,9 +2276,8 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 while (true)
                 {
                     //Time to send System Configuration
-                    if (!m_IsConnectionLocked)
+                    if (TryLockConnection())
                     {
-                        m_IsConnectionLocked = true;
                         Connect();
                         SendSystemConfiguration();
                         Disconnect();
@@ -2299,14 +2324,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         log.Debug("Reboot Enabled....rebooting the device.");
 
-                        // wait until any pending updates are complete before performing the reboot
-                        while (m_IsConnectionLocked)
+                        // wait until any pending updates are complete before performing the reboot,
+                        // then shut out any other updates from occuring
+                        while (!TryLockConnection())
                         {
                             Thread.Sleep(30000);
                         }
 
-                        // shut out any other updates from occuring
-                        m_IsConnectionLocked = true;
                         rebootFlag = true;
 
                         // reboot the device
