@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
-using System.Threading.Tasks;
 using DrariRen.DraveVo.MiddleLayer.Common;
 using SamsungMdcInterface;
 using Xunit;
@@ -199,9 +198,11 @@ namespace DrariRen.DraveVo.Tests
         {
             using (MdcProgram program = new MdcProgram("power=1 source=0x0 volume=10 pip=0"))
             {
-                Task<bool> call = Task.Run(() => program.Wrapper.SetSource(Source.PC));
-                Assert.True(call.Wait(30000), "SetSource still waiting for the display's source");
-                Assert.False(call.Result);
+                bool switched = true;
+                Thread call = new Thread(() => switched = program.Wrapper.SetSource(Source.PC)) { IsBackground = true };
+                call.Start();
+                Assert.True(call.Join(30000), "SetSource still waiting for the display's source");
+                Assert.False(switched);
             }
         }
 
