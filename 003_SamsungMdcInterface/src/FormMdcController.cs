@@ -25,17 +25,17 @@ namespace SamsungMdcInterface
             // MDC.cs에 있는 Method에 대한 Extern을 CS 파일에서 사용하기 위해서는 inportlib.h에 정의 된 MDCCommApi.dll에 대한
             // 추가적인 정보가 필요하다.  이러한 정보는 Window 장치에서 제공하는 라이브러리의 특정 Message를 WinProc 에
             // Hooking하여 사용된다.
-            COMM_MSG.MDC_COMM_MSG = RegisterWindowMessage("MSG_MDC_COMM".ToString());
+            COMM_MSG.MDC_COMM_MSG = RegisterWindowMessage("MSG_MDC_COMM");
         }
 
         protected override void WndProc(ref System.Windows.Forms.Message message)
         {
             if((message.Msg == COMM_MSG.MDC_COMM_MSG)||(message.Msg == (COMM_MSG.WM_USER + 600)))
             {
-                int i = Marshal.SizeOf(message.WParam);
-                i = i + 1;
-				byte[] buff = new Byte[i];
-				Marshal.Copy(message.WParam, buff, 0, i);
+                int length = Marshal.SizeOf(message.WParam);
+                length = length + 1;
+				byte[] buff = new Byte[length];
+				Marshal.Copy(message.WParam, buff, 0, length);
                 byte cmd = buff[3];
                 switch(cmd)
                 {   
