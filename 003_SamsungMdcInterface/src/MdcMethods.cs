@@ -91,8 +91,7 @@ namespace SamsungMdcInterface
     //*****************************************************************************
     public sealed class COMM_MSG{
         public static int MDC_COMM_MSG;
-        public static int
-            WM_USER = 0x0400;
+        public static int WM_USER = 0x0400;
     }
     //*****************************************************************************
 }
