@@ -431,21 +431,21 @@ namespace SamsungMdcInterface
         /// <summary>
         /// Gets the hi byte.
         /// </summary>
-        /// <param name="num">The num.</param>
+        /// <param name="value">The value.</param>
         /// <returns></returns>
-        private byte GetHiByte(int num)
+        private byte GetHiByte(int value)
         {
-            return BitConverter.GetBytes(num)[1];
+            return BitConverter.GetBytes(value)[1];
         }
         
         /// <summary>
         /// Gets the lo byte.
         /// </summary>
-        /// <param name="num">The num.</param>
+        /// <param name="value">The value.</param>
         /// <returns></returns>
-        private byte GetLoByte(int num)
+        private byte GetLoByte(int value)
         {
-            return BitConverter.GetBytes(num)[0];
+            return BitConverter.GetBytes(value)[0];
         }
 
         /// <summary>
