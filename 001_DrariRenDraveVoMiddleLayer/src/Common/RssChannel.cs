@@ -286,12 +286,11 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 bool retVal = false;
 
-                // Compares local time despite the variable name, so the validity dates are taken
-                // as local.
-                DateTime utcNow = DateTime.Now;
+                // Compares local time, so the validity dates are taken as local.
+                DateTime now = DateTime.Now;
 
-                if ((utcNow >= m_ValidityStart)
-                    && (utcNow <= m_ValidityEnd))
+                if ((now >= m_ValidityStart)
+                    && (now <= m_ValidityEnd))
                 {
                     foreach (RssItem item in Items)
                     {
@@ -314,10 +313,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 bool retVal = false;
 
-                DateTime utcNow = DateTime.Now;
+                DateTime now = DateTime.Now;
 
-                if ((utcNow >= m_ValidityStart)
-                    && (utcNow <= m_ValidityEnd))
+                if ((now >= m_ValidityStart)
+                    && (now <= m_ValidityEnd))
                 {
                     foreach (RssItem item in Items)
                     {
