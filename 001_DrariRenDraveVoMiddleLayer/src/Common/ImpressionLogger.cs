@@ -268,8 +268,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                                 RootName = xmlReader.Name;
                             break;
                         case XmlNodeType.EndElement:
-                            // The root's end tag is not written here; line 368 closes it after the new
-                            // entry.
+                            // The root's end tag is not written here; it is closed after the new entry.
                             if (RootName == xmlReader.Name)
                                 NotDone = false;
                             else
@@ -368,7 +367,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         /// method used to upload the cached impressions written to the file system during the 
         /// offline periods of the signing cycle.
         /// </summary>
-        /// <param name="filePath">
+        /// <param name="file">
         /// FileInfo object of the cache to upload.
         /// </param>
         /// <param name="mode">
@@ -413,7 +412,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         case ImpressionLoggingMode.OnlineFull:
                             // Fallback is off so a failed upload is not written into today's
                             // file; the record stays in this one instead.
-                            if (LogOnlineFull(assetName, start, (int)duration, false))
+                            if (LogOnlineFull(assetName, start, duration, false))
                                 sent.Add(node);
                             break;
                     }
