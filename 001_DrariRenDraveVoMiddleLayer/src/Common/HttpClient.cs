@@ -615,7 +615,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
     /// </summary>
     public bool GetFile(string remoteFilename, string localFilename)
     {
-      return GetFile(remoteFilename, localFilename, (long)-1);
+      return GetFile(remoteFilename, localFilename, -1);
     }
 
     /// <summary>
@@ -723,7 +723,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         // Validate the CRC
         if (success == true)
         {
-          bool validCRC = ValidateCrc32(Settings.FileSystem.TempDirectory + localLeaf, (long)expectedCRC);
+          bool validCRC = ValidateCrc32(Settings.FileSystem.TempDirectory + localLeaf, expectedCRC);
           if (validCRC == true)
           {
             // CRC is valid move the temporary file to the destination locaiton.
