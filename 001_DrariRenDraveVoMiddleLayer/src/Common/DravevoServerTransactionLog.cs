@@ -134,7 +134,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
                 xtw = new XmlTextWriter(tempFilePath, xtr.Encoding);
 
-                string wholeName = null;
+                string rootName = null;
                 bool copyThisNode = true;
                 while (copyThisNode)
                 {
@@ -162,13 +162,13 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                             }
                             // The first element seen is the root; its end tag stops copying so the
                             // new item lands inside it.
-                            if (wholeName == null)
+                            if (rootName == null)
                             {
-                                wholeName = xtr.Name;
+                                rootName = xtr.Name;
                             }
                             break;
                         case XmlNodeType.EndElement:
-                            if (wholeName == xtr.Name)
+                            if (rootName == xtr.Name)
                             {
                                 copyThisNode = false;
                             }
