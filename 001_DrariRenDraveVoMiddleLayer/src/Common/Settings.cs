@@ -556,7 +556,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 settingsXMLDoc = new XmlDocument();
                 settingsElement = settingsXMLDoc.CreateElement("Settings");
-                settingsXMLDoc.AppendChild((System.Xml.XmlNode)settingsElement);
+                settingsXMLDoc.AppendChild(settingsElement);
             }
 
             ConstructorInfo constructor = type.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, Type.DefaultBinder, new Type[] { }, new ParameterModifier[] { });

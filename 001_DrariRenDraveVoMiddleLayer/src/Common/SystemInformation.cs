@@ -337,8 +337,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			{
 				for (int i = 0; i < newSystemInfo.Hardware.Processors.Count; i++)
 				{
-					HardwareInfo.ProcessorInfo newProcessorInfo = (HardwareInfo.ProcessorInfo)newSystemInfo.Hardware.Processors[i];
-					HardwareInfo.ProcessorInfo originalProcessorInfo = (HardwareInfo.ProcessorInfo)originalSystemInfo.Hardware.Processors[i];
+					HardwareInfo.ProcessorInfo newProcessorInfo = newSystemInfo.Hardware.Processors[i];
+					HardwareInfo.ProcessorInfo originalProcessorInfo = originalSystemInfo.Hardware.Processors[i];
 
 					if ((newProcessorInfo.Name != originalProcessorInfo.Name) ||
 						(newProcessorInfo.Speed != originalProcessorInfo.Speed))
@@ -376,8 +376,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			{
 				for (int i = 0; i < newSystemInfo.Hardware.Drives.Count; i++)
 				{
-					HardwareInfo.DriveInfo newDriveInfo = (HardwareInfo.DriveInfo)newSystemInfo.Hardware.Drives[i];
-					HardwareInfo.DriveInfo originalDriveInfo = (HardwareInfo.DriveInfo)originalSystemInfo.Hardware.Drives[i];
+					HardwareInfo.DriveInfo newDriveInfo = newSystemInfo.Hardware.Drives[i];
+					HardwareInfo.DriveInfo originalDriveInfo = originalSystemInfo.Hardware.Drives[i];
 
 					// AvailableBytes is part of the comparison, so ordinary disk use on any drive
 					// reports every drive as changed.
@@ -408,8 +408,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 			{
 				for (int i = 0; i < newSystemInfo.Hardware.GraphicsControllers.Count; i++)
 				{
-					HardwareInfo.GraphicsControllerInfo newGraphicsControllerInfo = (HardwareInfo.GraphicsControllerInfo)newSystemInfo.Hardware.GraphicsControllers[i];
-					HardwareInfo.GraphicsControllerInfo originalGraphicsControllerInfo = (HardwareInfo.GraphicsControllerInfo)originalSystemInfo.Hardware.GraphicsControllers[i];
+					HardwareInfo.GraphicsControllerInfo newGraphicsControllerInfo = newSystemInfo.Hardware.GraphicsControllers[i];
+					HardwareInfo.GraphicsControllerInfo originalGraphicsControllerInfo = originalSystemInfo.Hardware.GraphicsControllers[i];
 
 					if ((newGraphicsControllerInfo.Name != originalGraphicsControllerInfo.Name) ||
 						(newGraphicsControllerInfo.ResolutionX != originalGraphicsControllerInfo.ResolutionX) ||
