@@ -1173,7 +1173,6 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
             if (settingsXMLDoc == null)
             {
-                string settingsConfigFile = String.Empty;
                 // The path is always under the roaming profile. The FileSystem directory settings
                 // do not affect where this file lives.
                 m_SettingsConfigFilePath = FileSystem.SignControllerConfig;
