@@ -763,14 +763,14 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 try
                 {
-                    ImpressionLoggingMode temp = m_ImpressionLoggingMode;
+                    ImpressionLoggingMode previousMode = m_ImpressionLoggingMode;
                     // The integer is cast without a range check. A changed mode requests a soft
                     // update. On a parse failure the previous mode is kept and no update is
                     // flagged.
                     m_ImpressionLoggingMode = (ImpressionLoggingMode)Convert.ToInt32(loggingModeNode.InnerText);
-                    if (temp != m_ImpressionLoggingMode)
+                    if (previousMode != m_ImpressionLoggingMode)
                     {
-                        log.DebugFormat("Impession logging mode has changed from {0} to {1}.", temp.ToString(), m_ImpressionLoggingMode.ToString());
+                        log.DebugFormat("Impession logging mode has changed from {0} to {1}.", previousMode.ToString(), m_ImpressionLoggingMode.ToString());
                         m_SoftConfigUpdateRequired = true;
                     }
                 }
