@@ -27,15 +27,15 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                     {
                         // The plug-in is looked up only in the directory of this assembly's first
                         // module, not the working directory.
-                        string AssemblyFullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
-                        if (File.Exists(Path.Combine(AssemblyFullPath, Settings.Utilities.DeviceUtilityAssemblyName))) 
+                        string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName);
+                        if (File.Exists(Path.Combine(assemblyDirectory, Settings.Utilities.DeviceUtilityAssemblyName))) 
                         {
                             Assembly UtilityAssembly = null;
 
                             try
                             {
-                                log.InfoFormat("Loading Utility assembly - {0}.", System.IO.Path.Combine(AssemblyFullPath, Settings.Utilities.DeviceUtilityAssemblyName));
-                                UtilityAssembly = Assembly.LoadFrom(System.IO.Path.Combine(AssemblyFullPath, Settings.Utilities.DeviceUtilityAssemblyName));
+                                log.InfoFormat("Loading Utility assembly - {0}.", System.IO.Path.Combine(assemblyDirectory, Settings.Utilities.DeviceUtilityAssemblyName));
+                                UtilityAssembly = Assembly.LoadFrom(System.IO.Path.Combine(assemblyDirectory, Settings.Utilities.DeviceUtilityAssemblyName));
                             }
                             catch (System.Exception exception)
                             {
