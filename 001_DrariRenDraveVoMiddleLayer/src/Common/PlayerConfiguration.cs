@@ -231,7 +231,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         break;
                     case DravevoClientEdition.Desktop:
                     case DravevoClientEdition.ScreenSaver:
-                        enabled = false; ;
+                        enabled = false;
                         break;
                 }
                 return enabled;
