@@ -556,7 +556,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             {
                 settingsXMLDoc = new XmlDocument();
                 settingsElement = settingsXMLDoc.CreateElement("Settings");
-                settingsXMLDoc.AppendChild((System.Xml.XmlNode)settingsElement);
+                settingsXMLDoc.AppendChild(settingsElement);
             }
 
             ConstructorInfo constructor = type.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public, Type.DefaultBinder, new Type[] { }, new ParameterModifier[] { });
@@ -1173,7 +1173,6 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
             if (settingsXMLDoc == null)
             {
-                string settingsConfigFile = String.Empty;
                 // The path is always under the roaming profile. The FileSystem directory settings
                 // do not affect where this file lives.
                 m_SettingsConfigFilePath = FileSystem.SignControllerConfig;
