@@ -184,28 +184,28 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             // each other.
             DateTime now = DateTime.Now;    //localise the current time
 
-            DateTime startTime;
-            // endTime is first used as the week anchor: midnight today, moved back to Sunday. For
+            DateTime windowEnd;
+            // weekStart is midnight today, moved back to Sunday. For
             // a Wednesday it goes back 3 days.
-            DateTime endTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
-            endTime = endTime.AddDays(-(int)endTime.DayOfWeek);    //set the calculator to Sunday, by removing the current day of week
-            // startTime is the exclusive end of the window, 14 days after that Sunday, so days
+            DateTime weekStart = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0);
+            weekStart = weekStart.AddDays(-(int)weekStart.DayOfWeek);    //set the calculator to Sunday, by removing the current day of week
+            // windowEnd is the exclusive end of the window, 14 days after that Sunday, so days
             // from the start of this week to the end of next week are walked.
-            startTime = endTime.AddDays(14);	//get the time two weeks later
+            windowEnd = weekStart.AddDays(14);	//get the time two weeks later
 
-            DateTime plainStart = endTime;
+            DateTime day = weekStart;
             DateTime fullStart = DateTime.MinValue;
             // MinValue means no earlier period has been seen, so the leading Off below also fires
             // before the first plan.
             DateTime fullEnd = DateTime.MinValue;
 
-            while (plainStart < startTime)
+            while (day < windowEnd)
             {
                 foreach (ScreenControlPlan plan in _Schedule)
                 {
-                    if (plan.IsScheduledForDate(plainStart))
+                    if (plan.IsScheduledForDate(day))
                     {
-                        DateTime onTime = plainStart.Add(plan.OnTime.TimeOfDay);
+                        DateTime onTime = day.Add(plan.OnTime.TimeOfDay);
                         // Seconds are dropped so the on command lands on a whole minute, e.g.
                         // 08:30:45 becomes 08:30:00.
                         if (onTime.Second != 0)
@@ -246,7 +246,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                     }
                 }
 
-                plainStart = plainStart.AddDays(1);
+                day = day.AddDays(1);
             }
 
             //we want to leave the screen control device in a 'powered on' (default) state, so go into 
