@@ -165,7 +165,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 updatedScheduledItems.Add(si);
             }
             // Later-deployed items are added first and so take priority over the gaps they claim.
-            updatedScheduledItems.Sort(CompareByStartDateAndDuration);
+            updatedScheduledItems.Sort(CompareByDeploymentTimeStartDateAndDuration);
             foreach (ISchedulable item in updatedScheduledItems)
             {
                 // Items already finished are skipped; the default item goes last and only fills
@@ -195,7 +195,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
         /// <summary>
         /// Orders by DeploymentTime newest first, then start date, then shorter duration first.
         /// </summary>
-        private static int CompareByStartDateAndDuration(ISchedulable x, ISchedulable y)
+        private static int CompareByDeploymentTimeStartDateAndDuration(ISchedulable x, ISchedulable y)
         {
             DateTime xStartTimeDateComponent = x.StartTime.Date;
             DateTime yStartTimeDateComponent = y.StartTime.Date;
