@@ -1,5 +1,3 @@
-using System;
-
 namespace DrariRen.DraveVo.MiddleLayer.Common
 {
 	#region Using
@@ -173,7 +171,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 					int deployed = Convert.ToInt32( playListConfigurationNode.Attributes["Deployed"].Value );
 					// Deployed="0" or an absent attribute marks the entry as an update; any other
 					// number does not.
-					this.m_IsUpdate = deployed == 0 ? true : false;
+					this.m_IsUpdate = deployed == 0;
 				} else {
 					this.m_IsUpdate = true;
 				}
