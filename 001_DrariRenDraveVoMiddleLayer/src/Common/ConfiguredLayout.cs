@@ -8,9 +8,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
     protected ConfiguredLayout()
     {
     }
-    #endregion
 
-    #region "Constructors"
     public ConfiguredLayout(int id, string name, DateTime start, DateTime end, bool isDeployed, DateTime configureDate)
     {
       m_ID = id;
