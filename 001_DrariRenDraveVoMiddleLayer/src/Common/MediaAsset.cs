@@ -584,7 +584,7 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
           //Check if the file exists
           else if (!File.Exists(Settings.FileSystem.MediaDirectory + Name))
           {
-           result = true;;
+           result = true;
           }
         }
 
