@@ -249,13 +249,11 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
           if (rangeTrimmed.StartsWith("start="))
           {
-            DateTime dt = DateTime.Parse(rangeTrimmed.Split('=')[1]);
-            properties.ValidFrom = dt;
+            properties.ValidFrom = DateTime.Parse(rangeTrimmed.Split('=')[1]);
           }
           else if (rangeTrimmed.StartsWith("end="))
           {
-            DateTime dt = DateTime.Parse(rangeTrimmed.Split('=')[1]);
-            properties.ValidTo = dt;
+            properties.ValidTo = DateTime.Parse(rangeTrimmed.Split('=')[1]);
           }
         }
       }
