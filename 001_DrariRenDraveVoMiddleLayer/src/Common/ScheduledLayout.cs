@@ -405,9 +405,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
 
             try
             {
-                XmlDocument temp = new XmlDocument();
-                temp.Load(fileName);
-                returnValue = new ScheduledLayout(temp);
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load(fileName);
+                returnValue = new ScheduledLayout(xmlDoc);
             }
             catch (Exception) { }
 
