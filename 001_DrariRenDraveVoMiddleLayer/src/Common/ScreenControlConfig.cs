@@ -194,10 +194,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
             windowEnd = weekStart.AddDays(14);	//get the time two weeks later
 
             DateTime day = weekStart;
-            DateTime fullStart = DateTime.MinValue;
+            DateTime periodStart = DateTime.MinValue;
             // MinValue means no earlier period has been seen, so the leading Off below also fires
             // before the first plan.
-            DateTime fullEnd = DateTime.MinValue;
+            DateTime periodEnd = DateTime.MinValue;
 
             while (day < windowEnd)
             {
@@ -218,16 +218,16 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         offTime = offTime.AddSeconds(59);	//so off time is set to the last second of the minute, 
 
                         //if the previous period has already ended and this one is still to come, execute an OFF first...
-                        if ((fullEnd <= now) && (onTime > now))
+                        if ((periodEnd <= now) && (onTime > now))
                         {
                             _CommandQueue.Enqueue(new ScheduledCommand(ScreenCommand.Off, now));
                         }
 
-                        fullStart = onTime;
-                        fullEnd = offTime;
+                        periodStart = onTime;
+                        periodEnd = offTime;
 
                         // Now falls within this period, so the screen is turned on immediately.
-                        if ((fullStart <= now) && (fullEnd > now))
+                        if ((periodStart <= now) && (periodEnd > now))
                         {
                             _CommandQueue.Enqueue(new ScheduledCommand(ScreenCommand.On, now));
                         }
