@@ -719,7 +719,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         if (File.Exists(Settings.FileSystem.MediaDirectory + layout.BackgroundImage.Name))
                         {
-                            updateResult = updateResult;
+                            // already on the player, nothing to download
                         }
                         else
                         {
@@ -745,7 +745,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                         {
                             if (File.Exists(Settings.FileSystem.FontDirectory + fontFileName) | fontFileName == fontInstallName)
                             {
-                                updateResult = updateResult;
+                                // already on the player, nothing to download
                             }
                             else
                             {
@@ -794,7 +794,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + mediaImageName))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -825,7 +825,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + seperatorImage))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -853,7 +853,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + image))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -885,7 +885,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + counterImage))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -955,10 +955,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         feedsSyncedThisRun.Add(theWindow.DefaultMediaAsset.Name);
                                     }
                                 }
-                                else
-                                {
-                                    feedDownloaded = feedDownloaded;
-                                }
 
                                 updateResult &= feedDownloaded;
                             }
@@ -976,7 +972,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 }
                                 else
                                 {
-                                    assetDownloaded = assetDownloaded;
                                     log.Info(String.Format("Media Asset {0} already available on the player - skipping.", theWindow.DefaultMediaAsset.Name));
                                 }
 
@@ -1848,10 +1843,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 allFilesCached &= success;
             }
-            else
-            {
-                allFilesCached = allFilesCached;
-            }
 
             return allFilesCached;
         }
@@ -1930,10 +1921,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 feedsSyncedThisRun.Add(playlistMediaAsset.Name);
                             }
                         }
-                        else
-                        {
-                            allFilesCached = allFilesCached;
-                        }
                     }
                     else if (playlistMediaAsset.RequiresDownload)
                     {
@@ -1948,8 +1935,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     }
                     else
                     {
-                        allFilesCached = allFilesCached;
-
                         log.Info(String.Format("Media Asset {0} already available on the player - skipping.", playlistMediaAsset.Name));
                     }
                 }
@@ -1977,7 +1962,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         if (Crc32.GetCrc(localDependantFile) == dependantFile.CRC)
                         {
-                            allFilesCached = allFilesCached;
                             log.Info(String.Format("Dependant File {0} already available on the player - skipping.", dependantFile.LocalFileName));
                         }
                         else
