@@ -489,15 +489,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             }
 
             // build the initial local playlist
-            List<ISchedulable> temp = new List<ISchedulable>();
-            foreach (ConfiguredLayout i in PlayerConfiguration.Instance.ConfiguredLayouts)
+            List<ISchedulable> schedulableLayouts = new List<ISchedulable>();
+            foreach (ConfiguredLayout configuredLayout in PlayerConfiguration.Instance.ConfiguredLayouts)
             {
-                temp.Add(i);
+                schedulableLayouts.Add(configuredLayout);
             }
 
-            Schedule schedule = null;
-
-            schedule = Schedule.Load(temp, PlayerConfiguration.Instance.DefaultLayout, DateTime.MaxValue);
+            Schedule schedule = Schedule.Load(schedulableLayouts, PlayerConfiguration.Instance.DefaultLayout, DateTime.MaxValue);
 
             // Get the value to use for the files name
             String todayConfigFileName = Settings.TodayPlayerConfigurationFileName;
@@ -508,25 +506,23 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             List<ConfiguredLayout> currentConfiguredLayouts = new List<ConfiguredLayout>();
 
             // for initial list scan we only care about the current value to ensure it gets deployed
-            foreach (ISchedulable o in schedule.ScheduledItems)
+            foreach (ConfiguredLayout scheduledLayout in schedule.ScheduledItems)
             {
-                bool restartPlayer = false;
-
                 // try and get the layout
-                restartPlayer = DownloadLayout((ConfiguredLayout)o);
+                bool layoutDownloaded = DownloadLayout(scheduledLayout);
 
-                if (restartPlayer)
+                if (layoutDownloaded)
                 {
-                    if (!currentConfiguredLayouts.Contains((ConfiguredLayout)o))
+                    if (!currentConfiguredLayouts.Contains(scheduledLayout))
                     {
-                        currentConfiguredLayouts.Add((ConfiguredLayout)o);
+                        currentConfiguredLayouts.Add(scheduledLayout);
                     }
                 }
 
-                updateResult &= restartPlayer;
+                updateResult &= layoutDownloaded;
 
                 // if the item is the current value in teh schedule save the local version
-                if (o == schedule.CurrentItem)
+                if (scheduledLayout == schedule.CurrentItem)
                 {
                     // so long as the new layout became successfully it's ok to make it the new current layout
                     if (updateResult)
