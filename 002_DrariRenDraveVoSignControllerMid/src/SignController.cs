@@ -456,7 +456,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     //move the temp file into place on top of the last one
                     try
                     {
-                        File.Copy(Settings.FileSystem.ConfigTempDirectory + PlayerConfiguration.Instance.DefaultPlayListName, Settings.FileSystem.ConfigDirectory + "default.xml", true);
+                        File.Copy(Settings.FileSystem.ConfigTempDirectory + PlayerConfiguration.Instance.DefaultPlayListName, Settings.FileSystem.ConfigDirectory + Settings.DefaultPlayListName, true);
                     }
                     catch (Exception ex)
                     {
