@@ -749,13 +749,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 bool hasCRC = theWindow.Properties.TryGetValue("FontFileNameCRC", out crcValue);
                                 if (hasCRC)
                                 {
-                                    UInt32 intValue;
+                                    UInt32 crc;
                                     try
                                     {
-                                        intValue = Convert.ToUInt32(crcValue, 16);
+                                        crc = Convert.ToUInt32(crcValue, 16);
                                         updateResult &= m_DravevoServer.GetMediaFile(fontFileName,
                                                         Settings.FileSystem.FontDirectory + fontFileName,
-                                                        intValue);
+                                                        crc);
                                         hasDownloaded = true;
                                     }
                                     catch (Exception)
@@ -798,10 +798,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out mediaImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(mediaImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(mediaImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(mediaImageName,
                                                 Settings.FileSystem.MediaDirectory + mediaImageName,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -829,10 +829,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("SeperatorImageCRC", out seperatorImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(seperatorImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(seperatorImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(seperatorImage,
                                                 Settings.FileSystem.MediaDirectory + seperatorImage,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -857,10 +857,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out imageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(imageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(imageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(image,
                                                 Settings.FileSystem.MediaDirectory + image,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -889,10 +889,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out counterImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(counterImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(counterImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(counterImage,
                                                 Settings.FileSystem.MediaDirectory + counterImage,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -1148,9 +1148,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     // Read in the layout and get the required files.
 
                     ScheduledLayout scheduledLayout = ScheduledLayout.Load(layoutPath);
-                    List<MediaAsset> syndMedAss = scheduledLayout.SyndicatedMediaAssets;
+                    List<MediaAsset> syndicatedMediaAssets = scheduledLayout.SyndicatedMediaAssets;
 
-                    foreach (MediaAsset mediaAsset in syndMedAss)
+                    foreach (MediaAsset mediaAsset in syndicatedMediaAssets)
                     {
                         // Set the folder name of the feed
                         String localCollectionName = Path.GetFileNameWithoutExtension(mediaAsset.LocalFileName);
@@ -1612,17 +1612,17 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         // Ok - we have the value - let's begin the update process
                         // First Step - Unzip the file
-                        ICSharpCode.SharpZipLib.Zip.FastZip z = new ICSharpCode.SharpZipLib.Zip.FastZip();
+                        FastZip fastZip = new FastZip();
                         try
                         {
 
                             if (Settings.Machine.Edition == DravevoClientEdition.SignController)
                             {
-                                z.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.UpgradeDirectory), string.Empty);
+                                fastZip.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.UpgradeDirectory), string.Empty);
                             }
                             else
                             {
-                                z.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.InstallationDirectory), string.Empty);
+                                fastZip.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.InstallationDirectory), string.Empty);
                             }
 
                             try
@@ -1816,9 +1816,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 return false;
             }
 
-            Uri drariRenFileUri = new Uri(remoteLocation);
+            Uri remoteUri = new Uri(remoteLocation);
 
-            string resource = drariRenFileUri.PathAndQuery;
+            string resource = remoteUri.PathAndQuery;
             if (resource.Length > 0 && resource[0] == '/')
             {
                 resource = resource.Substring(1, resource.Length - 1);
@@ -1826,10 +1826,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
             if (!File.Exists(localFilePath))
             {
-                string requestUrl = drariRenFileUri.Host + ":" + drariRenFileUri.Port.ToString();
+                string requestUrl = remoteUri.Host + ":" + remoteUri.Port.ToString();
 
                 HttpClient client = new HttpClient(requestUrl);
-                client.Scheme = drariRenFileUri.Scheme;
+                client.Scheme = remoteUri.Scheme;
 
                 bool success = client.GetFile(resource, localFilePath, -1L, false);
                 if (success && Settings.Machine.Edition != DravevoClientEdition.SignController)
