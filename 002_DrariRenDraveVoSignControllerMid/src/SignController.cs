@@ -1101,7 +1101,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 foreach (FileInfo theFileInfo in theFileInfos)
                 {
-                    string fileInfoName = theFileInfo.Name.ToLower();
                     string fileInfoExtension = theFileInfo.Extension.ToLower();
 
                     if (fileInfoExtension != ".log" && fileInfoExtension.StartsWith(".log"))
@@ -1164,8 +1163,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 // Get the list of currently downloaded syndicated content
                 string[] subDirectories = Directory.GetDirectories(Path.Combine(Settings.FileSystem.MediaDirectory, "Syndicated"));
-                List<String> directoriesToRemove = new List<string>();
-                List<String> filesToRemove = new List<string>();
 
                 foreach (string mediaDirectory in subDirectories)
                 {
