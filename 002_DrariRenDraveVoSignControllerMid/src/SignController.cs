@@ -456,7 +456,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     //move the temp file into place on top of the last one
                     try
                     {
-                        File.Copy(Settings.FileSystem.ConfigTempDirectory + PlayerConfiguration.Instance.DefaultPlayListName, Settings.FileSystem.ConfigDirectory + "default.xml", true);
+                        File.Copy(Settings.FileSystem.ConfigTempDirectory + PlayerConfiguration.Instance.DefaultPlayListName, Settings.FileSystem.ConfigDirectory + Settings.DefaultPlayListName, true);
                     }
                     catch (Exception ex)
                     {
@@ -489,15 +489,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             }
 
             // build the initial local playlist
-            List<ISchedulable> temp = new List<ISchedulable>();
-            foreach (ConfiguredLayout i in PlayerConfiguration.Instance.ConfiguredLayouts)
+            List<ISchedulable> schedulableLayouts = new List<ISchedulable>();
+            foreach (ConfiguredLayout configuredLayout in PlayerConfiguration.Instance.ConfiguredLayouts)
             {
-                temp.Add(i);
+                schedulableLayouts.Add(configuredLayout);
             }
 
-            Schedule schedule = null;
-
-            schedule = Schedule.Load(temp, PlayerConfiguration.Instance.DefaultLayout, DateTime.MaxValue);
+            Schedule schedule = Schedule.Load(schedulableLayouts, PlayerConfiguration.Instance.DefaultLayout, DateTime.MaxValue);
 
             // Get the value to use for the files name
             String todayConfigFileName = Settings.TodayPlayerConfigurationFileName;
@@ -508,25 +506,23 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             List<ConfiguredLayout> currentConfiguredLayouts = new List<ConfiguredLayout>();
 
             // for initial list scan we only care about the current value to ensure it gets deployed
-            foreach (ISchedulable o in schedule.ScheduledItems)
+            foreach (ConfiguredLayout scheduledLayout in schedule.ScheduledItems)
             {
-                bool restartPlayer = false;
-
                 // try and get the layout
-                restartPlayer = DownloadLayout((ConfiguredLayout)o);
+                bool layoutDownloaded = DownloadLayout(scheduledLayout);
 
-                if (restartPlayer)
+                if (layoutDownloaded)
                 {
-                    if (!currentConfiguredLayouts.Contains((ConfiguredLayout)o))
+                    if (!currentConfiguredLayouts.Contains(scheduledLayout))
                     {
-                        currentConfiguredLayouts.Add((ConfiguredLayout)o);
+                        currentConfiguredLayouts.Add(scheduledLayout);
                     }
                 }
 
-                updateResult &= restartPlayer;
+                updateResult &= layoutDownloaded;
 
                 // if the item is the current value in teh schedule save the local version
-                if (o == schedule.CurrentItem)
+                if (scheduledLayout == schedule.CurrentItem)
                 {
                     // so long as the new layout became successfully it's ok to make it the new current layout
                     if (updateResult)
@@ -719,7 +715,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         if (File.Exists(Settings.FileSystem.MediaDirectory + layout.BackgroundImage.Name))
                         {
-                            updateResult = updateResult;
+                            // already on the player, nothing to download
                         }
                         else
                         {
@@ -745,7 +741,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                         {
                             if (File.Exists(Settings.FileSystem.FontDirectory + fontFileName) | fontFileName == fontInstallName)
                             {
-                                updateResult = updateResult;
+                                // already on the player, nothing to download
                             }
                             else
                             {
@@ -753,13 +749,13 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 bool hasCRC = theWindow.Properties.TryGetValue("FontFileNameCRC", out crcValue);
                                 if (hasCRC)
                                 {
-                                    UInt32 intValue;
+                                    UInt32 crc;
                                     try
                                     {
-                                        intValue = Convert.ToUInt32(crcValue, 16);
+                                        crc = Convert.ToUInt32(crcValue, 16);
                                         updateResult &= m_DravevoServer.GetMediaFile(fontFileName,
                                                         Settings.FileSystem.FontDirectory + fontFileName,
-                                                        intValue);
+                                                        crc);
                                         hasDownloaded = true;
                                     }
                                     catch (Exception)
@@ -794,7 +790,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + mediaImageName))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -802,10 +798,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out mediaImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(mediaImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(mediaImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(mediaImageName,
                                                 Settings.FileSystem.MediaDirectory + mediaImageName,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -825,7 +821,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + seperatorImage))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -833,10 +829,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("SeperatorImageCRC", out seperatorImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(seperatorImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(seperatorImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(seperatorImage,
                                                 Settings.FileSystem.MediaDirectory + seperatorImage,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -853,7 +849,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + image))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -861,10 +857,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out imageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(imageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(imageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(image,
                                                 Settings.FileSystem.MediaDirectory + image,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -885,7 +881,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 {
                                     if (File.Exists(Settings.FileSystem.MediaDirectory + counterImage))
                                     {
-                                        updateResult = updateResult;
+                                        // already on the player, nothing to download
                                     }
                                     else
                                     {
@@ -893,10 +889,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         theWindow.Properties.TryGetValue("ImageCRC", out counterImageCRC);
                                         try
                                         {
-                                            UInt32 intValue = Convert.ToUInt32(counterImageCRC, 16);
+                                            UInt32 crc = Convert.ToUInt32(counterImageCRC, 16);
                                             updateResult &= m_DravevoServer.GetMediaFile(counterImage,
                                                 Settings.FileSystem.MediaDirectory + counterImage,
-                                                intValue);
+                                                crc);
                                             hasDownloaded = true;
                                         }
                                         catch (Exception)
@@ -955,10 +951,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                         feedsSyncedThisRun.Add(theWindow.DefaultMediaAsset.Name);
                                     }
                                 }
-                                else
-                                {
-                                    feedDownloaded = feedDownloaded;
-                                }
 
                                 updateResult &= feedDownloaded;
                             }
@@ -976,7 +968,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 }
                                 else
                                 {
-                                    assetDownloaded = assetDownloaded;
                                     log.Info(String.Format("Media Asset {0} already available on the player - skipping.", theWindow.DefaultMediaAsset.Name));
                                 }
 
@@ -1110,7 +1101,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 foreach (FileInfo theFileInfo in theFileInfos)
                 {
-                    string fileInfoName = theFileInfo.Name.ToLower();
                     string fileInfoExtension = theFileInfo.Extension.ToLower();
 
                     if (fileInfoExtension != ".log" && fileInfoExtension.StartsWith(".log"))
@@ -1157,9 +1147,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     // Read in the layout and get the required files.
 
                     ScheduledLayout scheduledLayout = ScheduledLayout.Load(layoutPath);
-                    List<MediaAsset> syndMedAss = scheduledLayout.SyndicatedMediaAssets;
+                    List<MediaAsset> syndicatedMediaAssets = scheduledLayout.SyndicatedMediaAssets;
 
-                    foreach (MediaAsset mediaAsset in syndMedAss)
+                    foreach (MediaAsset mediaAsset in syndicatedMediaAssets)
                     {
                         // Set the folder name of the feed
                         String localCollectionName = Path.GetFileNameWithoutExtension(mediaAsset.LocalFileName);
@@ -1173,8 +1163,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
                 // Get the list of currently downloaded syndicated content
                 string[] subDirectories = Directory.GetDirectories(Path.Combine(Settings.FileSystem.MediaDirectory, "Syndicated"));
-                List<String> directoriesToRemove = new List<string>();
-                List<String> filesToRemove = new List<string>();
 
                 foreach (string mediaDirectory in subDirectories)
                 {
@@ -1621,17 +1609,17 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         // Ok - we have the value - let's begin the update process
                         // First Step - Unzip the file
-                        ICSharpCode.SharpZipLib.Zip.FastZip z = new ICSharpCode.SharpZipLib.Zip.FastZip();
+                        FastZip fastZip = new FastZip();
                         try
                         {
 
                             if (Settings.Machine.Edition == DravevoClientEdition.SignController)
                             {
-                                z.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.UpgradeDirectory), string.Empty);
+                                fastZip.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.UpgradeDirectory), string.Empty);
                             }
                             else
                             {
-                                z.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.InstallationDirectory), string.Empty);
+                                fastZip.ExtractZip((Settings.FileSystem.UpgradeDirectory + playerApplication.FileName), (Settings.FileSystem.InstallationDirectory), string.Empty);
                             }
 
                             try
@@ -1825,9 +1813,9 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 return false;
             }
 
-            Uri drariRenFileUri = new Uri(remoteLocation);
+            Uri remoteUri = new Uri(remoteLocation);
 
-            string resource = drariRenFileUri.PathAndQuery;
+            string resource = remoteUri.PathAndQuery;
             if (resource.Length > 0 && resource[0] == '/')
             {
                 resource = resource.Substring(1, resource.Length - 1);
@@ -1835,10 +1823,10 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
 
             if (!File.Exists(localFilePath))
             {
-                string requestUrl = drariRenFileUri.Host + ":" + drariRenFileUri.Port.ToString();
+                string requestUrl = remoteUri.Host + ":" + remoteUri.Port.ToString();
 
                 HttpClient client = new HttpClient(requestUrl);
-                client.Scheme = drariRenFileUri.Scheme;
+                client.Scheme = remoteUri.Scheme;
 
                 bool success = client.GetFile(resource, localFilePath, -1L, false);
                 if (success && Settings.Machine.Edition != DravevoClientEdition.SignController)
@@ -1847,10 +1835,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 }
 
                 allFilesCached &= success;
-            }
-            else
-            {
-                allFilesCached = allFilesCached;
             }
 
             return allFilesCached;
@@ -1930,10 +1914,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 feedsSyncedThisRun.Add(playlistMediaAsset.Name);
                             }
                         }
-                        else
-                        {
-                            allFilesCached = allFilesCached;
-                        }
                     }
                     else if (playlistMediaAsset.RequiresDownload)
                     {
@@ -1948,8 +1928,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     }
                     else
                     {
-                        allFilesCached = allFilesCached;
-
                         log.Info(String.Format("Media Asset {0} already available on the player - skipping.", playlistMediaAsset.Name));
                     }
                 }
@@ -1977,7 +1955,6 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         if (Crc32.GetCrc(localDependantFile) == dependantFile.CRC)
                         {
-                            allFilesCached = allFilesCached;
                             log.Info(String.Format("Dependant File {0} already available on the player - skipping.", dependantFile.LocalFileName));
                         }
                         else
