@@ -385,7 +385,8 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 doc.XmlResolver = null;
                 doc.Load(file.FullName);
                 XmlNodeList impressions = doc.SelectNodes("Impressions/Impression");
-                Dictionary<string, int> basicDictionary = new Dictionary<string, int>();
+                // Basic records per asset name; each asset's count is its number of records.
+                Dictionary<string, List<XmlNode>> basicDictionary = new Dictionary<string, List<XmlNode>>();
                 // The records the service took; the others stay in the file.
                 List<XmlNode> sent = new List<XmlNode>();
                 // Basic counts are dated by the file's creation date, not by the times inside it.
@@ -403,10 +404,9 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                         case ImpressionLoggingMode.OfflineBasic:
                             // OfflineBasic only counts impressions per asset name; counts are sent
                             // once after the loop.
-                            if (basicDictionary.ContainsKey(assetName))
-                                basicDictionary[assetName]++;
-                            else
-                                basicDictionary.Add(assetName, 1);
+                            if (!basicDictionary.ContainsKey(assetName))
+                                basicDictionary.Add(assetName, new List<XmlNode>());
+                            basicDictionary[assetName].Add(node);
                             break;
                         case ImpressionLoggingMode.OfflineFull:
                         case ImpressionLoggingMode.OnlineFull:
@@ -419,12 +419,10 @@ namespace DrariRen.DraveVo.MiddleLayer.Common
                 }
                 if (mode == ImpressionLoggingMode.OfflineBasic)
                 {
-                    foreach (KeyValuePair<string, int> kvp in basicDictionary)
+                    foreach (KeyValuePair<string, List<XmlNode>> kvp in basicDictionary)
                     {
-                        if (LogOnlineBasic(kvp.Key, creationDate, kvp.Value))
-                            foreach (XmlNode node in impressions)
-                                if (node.SelectSingleNode("Asset").InnerText == kvp.Key)
-                                    sent.Add(node);
+                        if (LogOnlineBasic(kvp.Key, creationDate, kvp.Value.Count))
+                            sent.AddRange(kvp.Value);
                     }
                 }
                 // Only a file whose records all went is deleted; else the sent ones are removed and
