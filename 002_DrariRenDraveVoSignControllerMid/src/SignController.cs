@@ -935,13 +935,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                                 bool feedDownloaded = true;
 
                                 // Add an entry to the syndicated content list in case we are performing seperate updates
-                                lock (_SyndicatedContentToUpdate)
-                                {
-                                    if (! _SyndicatedContentToUpdate.ContainsKey(theWindow.DefaultMediaAsset.Name))
-                                    {
-                                        _SyndicatedContentToUpdate.Add(theWindow.DefaultMediaAsset.Name, theWindow.DefaultMediaAsset);
-                                    }
-                                }
+                                AddSyndicatedContentToUpdate(theWindow.DefaultMediaAsset);
 
                                 if (!feedsSyncedThisRun.Contains(theWindow.DefaultMediaAsset.Name))
                                 {
@@ -1897,13 +1891,7 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                 {
                     if (playlistMediaAsset.Type == MediaType.RssFeed)
                     {
-                        lock (_SyndicatedContentToUpdate)
-                        {
-                            if (!_SyndicatedContentToUpdate.ContainsKey(playlistMediaAsset.Name))
-                            {
-                                _SyndicatedContentToUpdate.Add(playlistMediaAsset.Name, playlistMediaAsset);
-                            }
-                        }
+                        AddSyndicatedContentToUpdate(playlistMediaAsset);
 
                         if (!feedsSyncedThisRun.Contains(playlistMediaAsset.Name))
                         {
@@ -2133,6 +2121,17 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
             }
         }
 
+        private void AddSyndicatedContentToUpdate(MediaAsset feed)
+        {
+            lock (_SyndicatedContentToUpdate)
+            {
+                if (!_SyndicatedContentToUpdate.ContainsKey(feed.Name))
+                {
+                    _SyndicatedContentToUpdate.Add(feed.Name, feed);
+                }
+            }
+        }
+
         private void SyndicatedContentUpdateWorker()
         {
 #if !DEBUG
@@ -2145,12 +2144,15 @@ namespace DrariRen.DraveVo.SignController.MiddleLayer
                     {
                         try
                         {
+                            // the feeds are copied under the lock and downloaded outside it
+                            List<MediaAsset> feeds;
                             lock (_SyndicatedContentToUpdate)
                             {
-                                foreach (MediaAsset feed in _SyndicatedContentToUpdate.Values)
-                                {
-                                    DownloadRssFeed(feed);
-                                }
+                                feeds = new List<MediaAsset>(_SyndicatedContentToUpdate.Values);
+                            }
+                            foreach (MediaAsset feed in feeds)
+                            {
+                                DownloadRssFeed(feed);
                             }
                         }
                         catch (Exception e)
